@@ -115,13 +115,9 @@ public class Seamless : MonoBehaviour {
                 Settings.playCountDic.Add(LevelEditorUI.localLevelName, 0);
             }
 
-            // The current level is incremented once for each key in playCountDic, so with three
-            // stored levels a single call adds 3, not 1.
-            for (int i = 0; i < Settings.playCountDic.Keys.Count; i++) {
                 if (Settings.playCountDic.ContainsKey(LevelEditorUI.localLevelName)) {
                     Settings.playCountDic[LevelEditorUI.localLevelName] = Settings.playCountDic[LevelEditorUI.localLevelName] + 1;
                 }
-            }
 
             yield return 0;
         }

@@ -1,0 +1,113 @@
+// Turns one typed command into the taps and presses a player makes; each yield lets one frame run.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Commands {
+	const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+	public static IEnumerable<bool> Run(string line) {
+		line = line.Trim();
+		if (line == "" || line.StartsWith("#")) yield break;
+		string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		Func<int, float> f = i => float.Parse(w[i], CultureInfo.InvariantCulture);
+		switch (w[0]) {
+		case "wait":
+			for (int i = (int)(f(1) * 60); i > 0; i--) yield return true;
+			break;
+		case "click":
+			foreach (var step in Touches(new[] { new Vector2(f(1), f(2)) }, new[] { new Vector2(f(1), f(2)) }, 0)) yield return step;
+			break;
+		case "drag":
+			foreach (var step in Touches(new[] { new Vector2(f(1), f(2)) }, new[] { new Vector2(f(3), f(4)) }, 10)) yield return step;
+			break;
+		case "pinch":
+			float h = 200 + f(1) / 2;
+			foreach (var step in Touches(new[] { new Vector2(760, 540), new Vector2(1160, 540) }, new[] { new Vector2(960 - h, 540), new Vector2(960 + h, 540) }, 10)) yield return step;
+			break;
+		case "type":
+			InputField field = (InputField)Resolve(w[1]);
+			field.isFocused = true;
+			field.text = line.Substring(line.IndexOf(w[1]) + w[1].Length).Trim();
+			yield return true;
+			field.isFocused = false;
+			yield return true;
+			break;
+		case "show":
+			Console.WriteLine(w[1] + " = " + Format(Resolve(w[1])));
+			yield return true;
+			break;
+		case "screen":
+			Console.WriteLine("scene: " + Engine.SceneName);
+			foreach (GameObject go in Engine.AllObjects.Where(o => o.activeInHierarchy)) {
+				if (go.GetComponent<Text>() != null) Console.WriteLine(go.name + ": " + go.GetComponent<Text>().text);
+				if (go.GetComponent<TextMesh>() != null) Console.WriteLine(go.name + ": " + go.GetComponent<TextMesh>().text);
+				if (go.GetComponent<InputField>() != null) Console.WriteLine(go.name + ": " + go.GetComponent<InputField>().text);
+			}
+			yield return true;
+			break;
+		default:
+			Press(w[0], w.Skip(1).ToArray());
+			yield return true;
+			break;
+		}
+	}
+
+	/// <summary>A button's OnClick: calls Type.Method on the first active component of that type.</summary>
+	public static object Press(string target, params string[] args) {
+		int dot = target.IndexOf('.');
+		Component c = Engine.FindActive(FindType(target.Substring(0, dot)));
+		if (c == null) throw new InvalidOperationException("no active " + target.Substring(0, dot));
+		MethodInfo m = c.GetType().GetMethods().First(x => x.Name == target.Substring(dot + 1) && x.GetParameters().Length == (x.GetParameters().Any(p => p.ParameterType == typeof(BaseEventData)) ? 2 : args.Length));
+		object[] values = m.GetParameters().Select((p, i) => p.ParameterType == typeof(BaseEventData)
+			? new PointerEventData(null) { position = new Vector2(float.Parse(args[0], CultureInfo.InvariantCulture), float.Parse(args[1], CultureInfo.InvariantCulture)) }
+			: Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+		object result = m.Invoke(c, values);
+		if (result is IEnumerator routine) ((MonoBehaviour)c).StartCoroutine(routine);
+		return result;
+	}
+
+	/// <summary>The value at Type.field[.member…] of the first active component of that type, or of a static field.</summary>
+	public static object Resolve(string path) {
+		string[] parts = path.Split('.');
+		Type type = FindType(parts[0]);
+		object value = typeof(Component).IsAssignableFrom(type) ? Engine.FindActive(type) : null;
+		foreach (string name in parts.Skip(1)) {
+			Type t = value?.GetType() ?? type;
+			if (value is IList list && int.TryParse(name, out int index)) { value = list[index]; continue; }
+			FieldInfo fi = t.GetField(name, Members);
+			value = fi != null ? fi.GetValue(value) : t.GetProperty(name, Members).GetValue(value);
+		}
+		return value;
+	}
+
+	static string Format(object value) {
+		if (value is IEnumerable items && !(value is string)) return "[" + string.Join(", ", items.Cast<object>().Select(Format)) + "]";
+		if (value is UnityEngine.Object o && o != null) return o.name;
+		return value == null ? "null" : Convert.ToString(value, CultureInfo.InvariantCulture);
+	}
+
+	static Type FindType(string name) {
+		return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
+			?? throw new ArgumentException("no type " + name);
+	}
+
+	// Fingers moving from their start to their end points over the frames: Began, Moved…, Ended.
+	static IEnumerable<bool> Touches(Vector2[] from, Vector2[] to, int frames) {
+		Vector2[] last = from;
+		for (int i = 0; i <= frames + 1; i++) {
+			Vector2[] now = from.Select((a, k) => i > frames || frames == 0 ? to[k] : Vector2.Lerp(a, to[k], (float)i / frames)).ToArray();
+			TouchPhase phase = i == 0 ? TouchPhase.Began : i > frames ? TouchPhase.Ended : TouchPhase.Moved;
+			Input.SetTouches(now.Select((p, k) => new Touch { fingerId = k, position = p, deltaPosition = p - last[k], phase = phase, tapCount = 1 }).ToArray());
+			last = now;
+			yield return true;
+		}
+		Input.SetTouches();
+	}
+}

@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test: a fresh data folder, the game's static state as at start, Settings.host on
+/// loopback (the in-process server when started), scenes built by the host's builders.</summary>
+public abstract class GameTest : IDisposable {
+	protected readonly string Data = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+	protected LevelServer.Server Server;
+
+	protected GameTest() {
+		Directory.CreateDirectory(Data);
+		Application.persistentDataPath = Data;
+		Engine.Reset();
+		foreach (Type t in typeof(Settings).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).Append(typeof(Analytics.MonoSingleton<Flurry>))) {
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly)) {
+				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			}
+			t.TypeInitializer?.Invoke(null, null);
+		}
+		Settings.host = "http://127.0.0.1:9/";
+		Scenes.Register();
+	}
+
+	protected void StartServer(int latestVersion = 14, string notice = null) {
+		Server = new LevelServer.Server(LevelServer.Server.FreePort(), latestVersion, notice);
+		Server.Start();
+		Settings.host = Server.BaseUrl;
+	}
+
+	protected void Load(string scene) {
+		Engine.LoadScene(scene);
+		Engine.Frame();
+	}
+
+	protected static object Press(string target, params string[] args) {
+		object result = Commands.Press(target, args);
+		Engine.Frame();
+		return result;
+	}
+
+	protected static object Show(string path) => Commands.Resolve(path);
+
+	protected static void Run(float seconds) => Engine.Run(seconds);
+
+	public void Dispose() {
+		Engine.Reset();
+		Server?.Dispose();
+		try { Directory.Delete(Data, true); } catch (IOException) { }
+	}
+}
