@@ -1,0 +1,277 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using Soomla.Store;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The online jobs through the host's scenes and buttons against the in-process server.</summary>
+public class OnlineTests : GameTest {
+	static readonly HttpClient http = new HttpClient();
+
+	static T Find<T>() where T : Component => (T)Engine.FindActive(typeof(T));
+
+	// Host command lines, each run with its frames as the start program runs them.
+	static void Do(params string[] lines) {
+		foreach (string line in lines) foreach (bool _ in Commands.Run(line)) Engine.Frame();
+	}
+
+	string Ask(string script, params string[] fields) {
+		var form = new FormUrlEncodedContent(Enumerable.Range(0, fields.Length / 2).Select(i => new System.Collections.Generic.KeyValuePair<string, string>(fields[2 * i], fields[2 * i + 1])));
+		return http.PostAsync(Server.BaseUrl + "account/" + script, form).Result.Content.ReadAsStringAsync().Result;
+	}
+
+	// Levels published by another player straight to the server, uid "UID" + title.
+	void Seed(string user, params string[] levels) {
+		Ask("register.pl", "user", user, "pass", "pw");
+		foreach (string level in levels) {
+			string title = level.Split(';')[0];
+			string data = "Title:" + title + ",Description:Seeded,Playcount:0,Playable:1,Creator:Null,Background:0;" + (level.Contains(';') ? level.Split(';')[1] + ";" : "") + "-10:;0:";
+			Ask("submitlevel.pl", "user", user, "pass", "pw", "title", title, "description", "Seeded", "playable", "1", "uid", "UID" + title, "level", Convert.ToBase64String(Encoding.ASCII.GetBytes(data)));
+		}
+	}
+
+	// The featured listing: title -> its fields (title,creator,description,rating,playable,playcount,uid,date,version,id).
+	string[] Listed(string title) => Ask("grabfeaturednew.pl").Split('\n').Select(l => l.Split(',')).First(f => f[0] == title);
+
+	static string Box(int box, int part) => Find<LevelBrowser>().levelBoxes[box].transform.GetChild(part).GetComponent<Text>().text;
+
+	// From the browser's list: open the level in that box and play it.
+	static void PlayFromBrowser(int box) {
+		Do("LevelBrowser.PressedExit", "LevelBrowser.OpenLevel " + box, "LevelBrowser.PressedPlay", "wait 0.1");
+		Assert.Equal("Game", Engine.SceneName);
+	}
+
+	static void ExitByPause() {
+		Do("Gameplay.PressedPause", "Gameplay.ExitToMenu", "wait 0.1");
+	}
+
+	[Fact]
+	public void MenuStartShowsUpdatePromptAndNotice() {
+		StartServer(15, "Down at noon");
+		Load("Main Menu");
+		Run(0.2f);
+		MenuUI menu = Find<MenuUI>();
+		Assert.True(menu.update.activeSelf);
+		Assert.True(menu.notices.activeSelf);
+		Assert.Equal("Down at noon", menu.noticesText.text);
+		Do("MenuUI.PressedExitUpdate", "MenuUI.ExitNotices");
+		Assert.False(menu.update.activeSelf);
+		Assert.False(menu.notices.activeSelf);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void MenuStartWithoutNewsShowsNeither(bool serverUp) {
+		if (serverUp) StartServer(14);
+		Load("Main Menu");
+		Run(0.2f);
+		Assert.False(Find<MenuUI>().update.activeSelf);
+		Assert.False(Find<MenuUI>().notices.activeSelf);
+	}
+
+	[Fact]
+	public void PublishedLevelIsListedAndReplacedFromTheEditor() {
+		StartServer();
+		Load("Level Editor");
+		Do("LevelEditorUI.CreateObject 0",
+			"LevelEditorUI.PressedDialogue Save", "type LevelEditorUI.editInputField Hills", "LevelEditorUI.ClickedEditInputYes",
+			"LevelEditorUI.PressedDialogue Publish", "LevelEditorUI.PressedDialogue Register",
+			"type LevelEditorUI.registerUsernameField ann", "type LevelEditorUI.registerPasswordField pw",
+			"LevelEditorUI.PressedDialogue RegisterSubmit", "wait 1.6",
+			"LevelEditorUI.PressedDialogue Login",
+			"type LevelEditorUI.loginUsernameField ann", "type LevelEditorUI.loginPasswordField pw",
+			"LevelEditorUI.PressedDialogue LoginSubmit", "wait 1.6");
+		LevelEditorUI ui = Find<LevelEditorUI>();
+		Assert.True(ui.submitLevelMenu.activeSelf);
+		Assert.Equal("ann", ui.submitLevelUsername.text);
+		Do("LevelEditorUI.PressedDialogue SubmitLevel", "wait 1.6");
+		string[] level = Listed("Hills");
+		Assert.Equal(new[] { "ann", LevelEditorUI.localLevelName, "0" }, new[] { level[1], level[6], level[8] });
+
+		Do("LevelEditorUI.PressedDialogue SubmitLevel", "wait 1.6");
+		Assert.True(ui.replaceBox.activeSelf);
+		Do("LevelEditorUI.PressedReplaceSubmit", "wait 1.6");
+		Assert.Equal("1", Listed("Hills")[8]);
+		Assert.False(ui.replaceBox.activeSelf);
+
+		Do("LevelEditorUI.PressedBackToMenu", "MenuUI.PressedBrowse", "wait 0.3");
+		Assert.Equal(new[] { "Hills", "ann", level[7].Split(' ')[0] }, new[] { Box(0, 1), Box(0, 2), Box(0, 4) });
+		Assert.Matches(@"^\d{4}-\d\d-\d\d$", Box(0, 4));
+	}
+
+	[Fact]
+	public void BrowserDownloadsAndPlaysALevel() {
+		StartServer();
+		Seed("bob", "Dunes");
+		Load("Main Menu");
+		Do("MenuUI.PressedBrowse", "wait 0.3");
+		Assert.Equal("Dunes", Box(0, 1));
+		PlayFromBrowser(1);
+		Assert.True(File.Exists(Path.Combine(Data, "TempLevels", "UIDDunes")));
+		Assert.Equal("Dunes", LevelEditorUI.currentLevel.name);
+		Assert.True(Gameplay.gameplay.rateImage.color.a == 0.9f);
+		ExitByPause();
+		Assert.Equal("Main Menu", Engine.SceneName);
+		Assert.True(Find<LevelBrowser>().playMenu.activeSelf);
+	}
+
+	[Fact]
+	public void FeaturedScreenDownloadsAndPlaysALevel() {
+		StartServer();
+		Seed("bob", "Dunes");
+		Load("Main Menu");
+		Do("MenuUI.PressedPlay", "wait 0.3");
+		FeaturedLevelManager featured = Find<FeaturedLevelManager>();
+		Assert.Equal("Dunes", featured.panelText[0].text);
+		Do("FeaturedLevelManager.PressedLevelPanel 0");
+		Assert.Equal("By: <color=#3487c9>bob</color>", featured.creator.text);
+		Do("FeaturedLevelManager.PressedPlay", "wait 0.1");
+		Assert.Equal("Game", Engine.SceneName);
+		Assert.Contains("Version:0", Encoding.ASCII.GetString(Convert.FromBase64String(File.ReadAllText(Path.Combine(Data, "SavedLevels", "UIDDunes")))));
+	}
+
+	[Fact]
+	public void BrowserShowsNoInternetNoticeWhenNothingAnswers() {
+		Load("Main Menu");
+		Do("MenuUI.PressedBrowse", "wait 0.3");
+		LevelBrowser browser = Find<LevelBrowser>();
+		Assert.True(browser.noInternet.activeSelf);
+		Assert.True(browser.updatingLevelData);
+		Do("LevelBrowser.PressedInternetExit", "LevelBrowser.PressedBackToMenu", "wait 0.3", "MenuUI.PressedPlay", "wait 0.3");
+		Assert.True(Find<FeaturedLevelManager>().noInternet.activeSelf);
+	}
+
+	[Fact]
+	public void BrowserRegistersAndLogsIn() {
+		StartServer();
+		Load("Main Menu");
+		Do("MenuUI.PressedBrowse", "wait 0.3", "LevelBrowser.PressedLogin", "LevelBrowser.PressedLoginButton Register",
+			"type LevelBrowser.registerUsernameField cat", "type LevelBrowser.registerPasswordField pw",
+			"LevelBrowser.PressedLoginButton RegisterSubmit", "wait 1.6");
+		LevelBrowser browser = Find<LevelBrowser>();
+		Assert.True(browser.loginMenuLogin.activeSelf);
+		Do("LevelBrowser.PressedLoginButton Login", "type LevelBrowser.loginUsernameField cat", "type LevelBrowser.loginPasswordField pw",
+			"LevelBrowser.PressedLoginButton LoginSubmit", "wait 1.6");
+		Assert.True(Settings.loggedIn);
+		Assert.Equal("cat", Settings.username);
+		Assert.False(browser.loginMenu.activeSelf);
+		Assert.Equal(0.19f, browser.loginButton.color.a, 3);
+	}
+
+	// A refused login, in each of the three places that log in, clears the stored name and reopens the form.
+	[Theory]
+	[InlineData("Main Menu")]
+	[InlineData("Level Editor")]
+	[InlineData("Game")]
+	public void FailedLoginClearsStoredName(string scene) {
+		StartServer();
+		Seed("bob", "Dunes");
+		Settings.username = "bob";
+		Settings.password = "pw";
+		GameObject form;
+		if (scene == "Main Menu") {
+			Load(scene);
+			Do("MenuUI.PressedBrowse", "wait 0.3", "LevelBrowser.PressedLogin", "LevelBrowser.PressedLoginButton Login",
+				"type LevelBrowser.loginUsernameField bob", "type LevelBrowser.loginPasswordField bad", "LevelBrowser.PressedLoginButton LoginSubmit", "wait 1.6");
+			form = Find<LevelBrowser>().loginMenuLoginForm;
+		} else if (scene == "Level Editor") {
+			Load(scene);
+			Do("LevelEditorUI.PressedDialogue Publish", "LevelEditorUI.PressedDialogue Login",
+				"type LevelEditorUI.loginUsernameField bob", "type LevelEditorUI.loginPasswordField bad", "LevelEditorUI.PressedDialogue LoginSubmit", "wait 1.6");
+			form = Find<LevelEditorUI>().loginSubmitMenu;
+		} else {
+			Load("Main Menu");
+			Do("MenuUI.PressedBrowse", "wait 0.3");
+			PlayFromBrowser(1);
+			Do("Gameplay.PressedPause", "Gameplay.PressedRate", "Gameplay.PressedButton Login",
+				"type Gameplay.loginUsernameField bob", "type Gameplay.loginPasswordField bad", "Gameplay.PressedButton LoginSubmit", "wait 1.2");
+			form = Gameplay.gameplay.loginMenu;
+		}
+		Assert.False(Settings.loggedIn);
+		Assert.Equal("", Settings.username);
+		Assert.True(form.activeInHierarchy);
+	}
+
+	[Fact]
+	public void RatingSentFromTheGameComesBackInTheBrowser() {
+		StartServer();
+		Seed("bob", "Dunes");
+		Ask("register.pl", "user", "dan", "pass", "pw");
+		Load("Main Menu");
+		Do("MenuUI.PressedBrowse", "wait 0.3");
+		PlayFromBrowser(1);
+		Do("Gameplay.PressedPause", "Gameplay.PressedRate");
+		Gameplay game = Gameplay.gameplay;
+		Assert.True(game.mustLoginMenu.activeSelf);
+		Do("Gameplay.PressedButton Login", "type Gameplay.loginUsernameField dan", "type Gameplay.loginPasswordField pw",
+			"Gameplay.PressedButton LoginSubmit", "wait 1.2");
+		Assert.True(game.submitMenu.activeSelf);
+		Do("type Gameplay.ratingField 4", "Gameplay.PressedButton SubmitRating", "wait 1.2");
+		Assert.Equal("Successfully rated level.", game.submitDisplayText.text);
+		ExitByPause();
+		Do("LevelBrowser.PressedExit", "LevelBrowser.PressedFilter Rating", "wait 0.3", "LevelBrowser.OpenLevel 1");
+		Assert.Equal("Rating: <color=#FF7E7AFF>4</color>", Find<LevelBrowser>().playMenu.transform.GetChild(10).GetComponent<Text>().text);
+	}
+
+	[Fact]
+	public void EachPlayLeftByThePauseMenuCountsOnce() {
+		StartServer();
+		Seed("bob", "Alps", "Bays");
+		Load("Main Menu");
+		Do("MenuUI.PressedBrowse", "wait 0.3");
+		Assert.Equal(new[] { "Alps", "Bays" }, new[] { Box(0, 1), Box(1, 1) });
+		foreach (int box in new[] { 1, 2, 1 }) {
+			PlayFromBrowser(box);
+			ExitByPause();
+		}
+		Run(61);
+		Assert.Equal(new[] { "2", "1" }, new[] { Listed("Alps")[5], Listed("Bays")[5] });
+		Do("LevelBrowser.PressedExit", "LevelBrowser.PressedFilter Title", "LevelBrowser.PressedFilter Title", "wait 0.3");
+		Assert.Equal(new[] { "Alps", "2", "Bays", "1" }, new[] { Box(0, 1), Box(0, 3), Box(1, 1), Box(1, 3) });
+	}
+
+	// A level that cannot be read sends the player back with its play still waiting; the next play still adds one.
+	[Fact]
+	public void OnePlayAddsOneWhileAnotherCountWaits() {
+		StartServer();
+		Seed("bob", "Alps", "Bad;broken");
+		Load("Main Menu");
+		Do("MenuUI.PressedBrowse", "wait 0.3");
+		Do("LevelBrowser.OpenLevel 2", "LevelBrowser.PressedPlay", "wait 0.2");
+		Assert.Equal("Main Menu", Engine.SceneName);
+		Assert.Equal(1, Settings.playCountDic["UIDBad"]);
+		PlayFromBrowser(1);
+		ExitByPause();
+		Run(0.2f);
+		Assert.Equal("1", Listed("Alps")[5]);
+	}
+
+	[Fact]
+	public void OnlyAnUpgradedPlayerCanSaveALevel() {
+		StartServer();
+		Seed("bob", "Dunes");
+		Load("Main Menu");
+		Do("MenuUI.PressedBrowse", "wait 0.3", "LevelBrowser.OpenLevel 1");
+		Assert.False(Find<LevelBrowser>().saveButton.activeSelf);
+
+		StoreInventory.GiveItem("upgrade1", 1);
+		try {
+			Do("LevelBrowser.PressedBackToMenu", "wait 0.3");
+			Assert.True(Settings.isUpgraded);
+			Do("MenuUI.PressedBrowse", "wait 0.3", "LevelBrowser.PressedExit", "LevelBrowser.OpenLevel 1");
+			LevelBrowser browser = Find<LevelBrowser>();
+			Assert.True(browser.saveButton.activeSelf);
+			Do("LevelBrowser.SaveLevel", "wait 0.1");
+			Assert.False(browser.saveButton.activeSelf);
+			Assert.StartsWith("Title:Dunes,Description:Seeded,Playcount:0,Playable:1,Creator:bob,Background:0,Version:0;",
+				Encoding.ASCII.GetString(Convert.FromBase64String(File.ReadAllText(Path.Combine(Data, "SavedLevels", "UIDDunes")))));
+		} finally {
+			StoreInventory.GiveItem("upgrade1", -1);
+		}
+	}
+}
