@@ -64,7 +64,7 @@ public static class Commands {
 		int dot = target.IndexOf('.');
 		Component c = Engine.FindActive(FindType(target.Substring(0, dot)));
 		if (c == null) throw new InvalidOperationException("no active " + target.Substring(0, dot));
-		MethodInfo m = c.GetType().GetMethods().First(x => x.Name == target.Substring(dot + 1) && x.GetParameters().Length == (x.GetParameters().Any(p => p.ParameterType == typeof(BaseEventData)) ? 2 : args.Length));
+		MethodInfo m = c.GetType().GetMethods().First(x => x.Name == target.Substring(dot + 1) && (x.GetParameters().Any(p => p.ParameterType == typeof(BaseEventData)) ? 2 : x.GetParameters().Length) == args.Length);
 		object[] values = m.GetParameters().Select((p, i) => p.ParameterType == typeof(BaseEventData)
 			? new PointerEventData(null) { position = new Vector2(float.Parse(args[0], CultureInfo.InvariantCulture), float.Parse(args[1], CultureInfo.InvariantCulture)) }
 			: Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();

@@ -24,10 +24,10 @@ public static class EditorScene {
 		ui.spawnPos = Make.Obj("Spawn");
 		ui.spawnPos.transform.position = new Vector3(40 * 0.4125f, -40 * 0.025f, 0);
 		ui.bikeDisplay = Make.Obj("Bike Display");
-		ui.bikeDisplay.transform.position = new Vector3(-10, 0, 0);
 		ui.pObj = Make.Add<PlayerObject>("Bike", ui.bikeDisplay);
 		ui.pObj.gameObject.AddComponent<BoxCollider2D>();
 		ui.pObj.transform.localScale = new Vector3(6, 4, 1);
+		ui.bikeDisplay.transform.position = new Vector3(-10, 0, 0);
 		ui.objPrefabs = Prefabs.Objects();
 		ui.textPrefab = Prefabs.Text();
 

@@ -160,7 +160,7 @@ public static class GameScene {
 	}
 
 	/// <summary>Wires the hazard on a prefab's child 0 (Prefabs calls it after adding the script):
-	/// pushes strong enough to show, the arrow prefab, the spring part, glass shards, the spikes' box.</summary>
+	/// pushes strong enough to show, the arrow prefab, the firing point, glass shards, the spike tips.</summary>
 	public static void Hazard(GameObject shape) {
 		ArrowGun gun = shape.GetComponent<ArrowGun>();
 		if (gun != null) {
@@ -173,7 +173,7 @@ public static class GameScene {
 		Landmine mine = shape.GetComponent<Landmine>();
 		if (mine != null) {
 			mine.blood.SetActive(false);
-			mine.explodeForce = 300;
+			mine.explodeForce = 100;
 		}
 		if (shape.GetComponent<Boost>() != null) shape.GetComponent<Boost>().boostForce = 300;
 		if (shape.GetComponent<Fan>() != null) shape.GetComponent<Fan>().fanForce = 20;
@@ -188,9 +188,14 @@ public static class GameScene {
 			glass.glassSmashMax = 90;
 		}
 		if (shape.tag == "Deadly") {
-			// Head kills on a box whose offset is below -1 (local units).
-			shape.GetComponent<BoxCollider2D>().size = new Vector2(1, 0.5f);
-			shape.GetComponent<BoxCollider2D>().offset = new Vector2(0, -1.25f);
+			// The spike tips: Head kills on a Deadly box whose offset is below -1; this one lies
+			// across the top of the spikes, behind the shape for touches.
+			GameObject tips = Make.Obj("Tips", shape, typeof(BoxCollider2D));
+			tips.tag = "Deadly";
+			tips.transform.localPosition = new Vector3(0, 0.65f, 0.1f);
+			tips.transform.localScale = new Vector3(1, 0.25f, 1);
+			tips.GetComponent<BoxCollider2D>().isTrigger = true;
+			tips.GetComponent<BoxCollider2D>().offset = new Vector2(0, -1.1f);
 		}
 	}
 

@@ -19,6 +19,7 @@ public static class Program {
 		Settings.host = server;
 		Scenes.Register();
 		Engine.LoadScene("Main Menu");
+		Engine.Frame();
 
 		var lines = new BlockingCollection<string>();
 		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();

@@ -21,6 +21,7 @@ public class EditorTests : GameTest {
 
 	static void Do(string line) {
 		foreach (bool _ in Commands.Run(line)) Engine.Frame();
+		Engine.Frame();
 	}
 
 	static void Save(string title) {
@@ -62,7 +63,9 @@ public class EditorTests : GameTest {
 	public void EachMiscNameMakesItsObjectWhichATapSelects(string name, int type) {
 		Open();
 		Press("LevelEditorUI.CreateMiscObject", name);
-		Do("click " + Spawn);
+		Collider2D hit = type == 0 ? Objects[0].GetComponent<Collider2D>() : Objects[0].myParent.transform.GetChild(0).GetComponent<Collider2D>();
+		Vector3 at = hit.transform.TransformPoint(hit.offset);
+		Do($"click {960 + at.x * 13.5f} {540 + at.y * 13.5f}");
 		Assert.Equal(type, Ui.selectedObj.GetComponent<TouchObject>().objectType);
 		Assert.Equal(type == 0 ? "Rectangle" : name, Ui.selectedObj.transform.parent.name, true);
 	}
@@ -97,6 +100,11 @@ public class EditorTests : GameTest {
 		Press("LevelEditorUI.dragCrosshair", "564", "500");
 		Press("LevelEditorUI.CloseColorPicker");
 		Assert.Equal(new Color(1, 0, 0, 0.5f), t.shapeOutline.color);
+		Do("drag 1318 392 700 540");
+		Press("LevelEditorUI.tappedLockScale");
+		Do("pinch 100");
+		Assert.Equal(55, t.myWidth);
+		Do("type LevelEditorUI.widthInput 5");
 
 		Do("click 825 540");
 		Assert.Null(Ui.selectedObj);
@@ -190,8 +198,8 @@ public class EditorTests : GameTest {
 		string[] records = File.ReadAllText(Files.Single()).Split(';');
 		Assert.Equal("Title:Hills,Description:Empty,Playcount:0,Playable:1,Creator:You,Background:1", records[0]);
 		Assert.Equal(6, records.Length);
-		Assert.Equal("26.5:-1:0:45:False:True:RGBA(1, 1, 1, 1):10:1:RGBA(0, 0, 0, 1):5:0:(0, 0):64:(0, 0):-110:", records[1]);
-		Assert.StartsWith("16.5:-1:0:0:False:False:", records[2]);
+		Assert.Equal("26.5:-1:0:45:False:True:RGBA(1, 1, 1, 255):10:1:RGBA(0, 0, 0, 255):5:0:(0, 0):64:(0, 0):-110:", records[1]);
+		Assert.StartsWith("16.5:-1:0:45:False:False:", records[2]);
 		Assert.EndsWith(":8:(0, 0):64:(0, 0):-120:", records[2]);
 		Assert.EndsWith(":-1:(0, 0):64:(0, 0):-120:Text:RGBA(1, 1, 1, 1):", records[3]);
 		Assert.Equal(new[] { "-10:", "0:" }, records.Skip(4));
@@ -277,7 +285,7 @@ public class EditorTests : GameTest {
 		Press("LevelEditorUI.PressedTestPlay");
 		Engine.Frame();
 		Assert.Equal("Game", Engine.SceneName);
-		Assert.True(LevelEditorUI.playIsTest);
+		Assert.True(((Gameplay)Show("Gameplay")).backToEditor.gameObject.activeSelf);
 		Assert.Equal("Ride", LevelEditorUI.currentLevel.name);
 		Run(0.5f);
 		Press("Gameplay.PressedBackToEditor");

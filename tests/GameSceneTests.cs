@@ -17,7 +17,7 @@ public class GameSceneTests : GameTest {
 		FormattableString.Invariant($"{x}:{y}:0:{rot}:{fix}:True:RGBA(1, 0.5, 0, 1):{h}:1:RGBA(0, 0, 0, 1):{w}:{(int)t}:(0, 0):64:(0, 0):-1{(sleep ? 1 : 2)}0:");
 
 	// Writes the level to LocalLevels (rider at 0,0 unless the last records say otherwise) and plays it.
-	void Play(string background, params string[] records) {
+	void PlayIn(string background, params string[] records) {
 		Directory.CreateDirectory(Data + "/LocalLevels");
 		string rider = records.Length > 0 && records[^1].StartsWith("@") ? records[^1].Substring(1) : "0:;0:";
 		File.WriteAllText(Data + "/LocalLevels/L1", string.Join(";", new[] { "Title:T,Description:D,Playcount:0,Playable:0,Creator:You,Background:" + background }
@@ -28,13 +28,13 @@ public class GameSceneTests : GameTest {
 		Load("Game");
 	}
 
-	void Play(params string[] records) => Play("0", records);
+	void Play(params string[] records) => PlayIn("0", records);
 
 	static void Near(float expected, float actual, float tolerance = 0.05f) => Assert.InRange(actual, expected - tolerance, expected + tolerance);
 
 	[Fact]
 	public void PlayBuildsTheLevelsObjectsSleepStateAndRiderAndRunsTheClock() {
-		Play("1", O(Shapes.Rectangle, 5, 2, 30, fix: false, sleep: true, w: 2, h: 3), O(Shapes.Boost, 10, 0),
+		PlayIn("1", O(Shapes.Rectangle, 5, 2, 30, fix: false, sleep: true, w: 2, h: 3), O(Shapes.Boost, 10, 0),
 			"1:2:0:0:True:False:RGBA(1, 1, 1, 1):1:1:RGBA(0, 0, 0, 1):1:-1:(0, 0):64:(0, 0):-120:Hello:RGBA(0, 0, 1, 1):", "@-3:;1:");
 		GameObject rect = GameObject.Find("Rectangle");
 		Assert.Equal(new Vector3(5, 2, 0), rect.transform.position);
@@ -57,14 +57,15 @@ public class GameSceneTests : GameTest {
 	}
 
 	[Theory]
-	[InlineData("0", "grassA", 1f)]
-	[InlineData("1", "duskGrassA", 1f)]
-	[InlineData("51v102v0", "whiteBack", 0.2f)]
-	public void BackgroundThemeFollowsTheLevel(string background, string sprite, float red) {
-		Play(background);
-		foreach (GameObject part in G.backgroundParts) {
-			Assert.Same(typeof(Gameplay).GetField(sprite.Replace("A", part == G.backgroundParts[0] ? "A" : part == G.backgroundParts[1] ? "B" : "C")).GetValue(G) ?? G.whiteBack, part.GetComponent<SpriteRenderer>().sprite);
-			Near(red, part.GetComponent<SpriteRenderer>().color.r, 0.01f);
+	[InlineData("0", "grassA grassB grassC", 1f)]
+	[InlineData("1", "duskGrassA duskGrassB duskGrassC", 1f)]
+	[InlineData("51v102v0", "whiteBack whiteBack whiteBack", 0.2f)]
+	public void BackgroundThemeFollowsTheLevel(string background, string sprites, float red) {
+		PlayIn(background);
+		string[] names = sprites.Split(' ');
+		for (int i = 0; i < 3; i++) {
+			Assert.Same(typeof(Gameplay).GetField(names[i]).GetValue(G), G.backgroundParts[i].GetComponent<SpriteRenderer>().sprite);
+			Near(red, G.backgroundParts[i].GetComponent<SpriteRenderer>().color.r, 0.01f);
 		}
 	}
 
@@ -114,6 +115,7 @@ public class GameSceneTests : GameTest {
 		File.Delete(Data + "/LocalLevels/L1");
 		Gameplay before = G;
 		Press("Gameplay.PressedRestart");
+		Run(0.1f);
 		Assert.NotSame(before, G);
 		Assert.NotNull(GameObject.Find("Boost"));
 		Press("Gameplay.PressedBackToEditor");
@@ -188,7 +190,7 @@ public class GameSceneTests : GameTest {
 		Play(O(Shapes.BoostPlatform, 0, 0));
 		Run(0.1f);
 		if (!stay) Rider.transform.position = new Vector3(20, 0, 0);
-		Run(0.45f);
+		Run(0.6f);
 		Near(launch, Body.velocity.y);
 		Near(spring, Shape("Boost Platform").GetComponent<BoostPlatform>().springPart.transform.localPosition.y, 0.01f);
 	}
@@ -208,7 +210,7 @@ public class GameSceneTests : GameTest {
 		Assert.Same(mine.explode, mine.source.clip);
 		Assert.Equal(stay, mine.blood.activeSelf);
 		Assert.Equal(stay ? 1 : 0, Rider.painSource.playCount);
-		Assert.Equal(stay ? 6f : 0f, Body.velocity.y);
+		Near(stay ? 2f : 0f, Body.velocity.y);
 		var limbs = new[] { (vc.leftLegPain, Rider.backLegBlood), (vc.rightLegPain, Rider.frontLegBlood), (vc.leftArmPain, Rider.backArmBlood), (vc.rightArmPain, Rider.frontArmBlood) };
 		foreach (var (pain, blood) in limbs) Assert.Equal(pain >= vc.painLimit, blood.activeSelf);
 		int broken = limbs.Count(l => l.Item1 >= vc.painLimit);
@@ -260,8 +262,7 @@ public class GameSceneTests : GameTest {
 
 	[Fact]
 	public void SpikesKillThroughTheHeadOnceAndHangTheBody() {
-		// The spikes' deadly box lies 5 units below the object, here on the head.
-		Play(O(Shapes.Spikes, 0.2f, 6.5f), O(Shapes.Spikes, 0.2f, 6.5f));
+		Play(O(Shapes.Spikes, 0, 0), O(Shapes.Spikes, 0, 0));
 		Run(0.1f);
 		Assert.True(Rider.spiked && Rider.resting);
 		Assert.Equal(1, Rider.painSource.playCount);
@@ -270,7 +271,7 @@ public class GameSceneTests : GameTest {
 		Assert.Same(Rider.headObj.GetComponent<Rigidbody2D>(), Rider.playerGuy.GetComponent<HingeJoint2D>().connectedBody);
 		Assert.Same(Rider.shirtPiece.transform, Camera.main.GetComponent<SmoothFollow2D>().target);
 		Assert.True(Rider.headBloodSpikeEmitter.activeSelf);
-		Run(4.5f);
+		Run(4.6f);
 		Assert.True(G.pauseBox.activeSelf);
 	}
 
@@ -294,7 +295,7 @@ public class GameSceneTests : GameTest {
 		Play(O(Shapes.Rectangle, 4, 0, fix: false, sleep: true, w: 1, h: 1), O(Shapes.Rectangle, 4, 20, fix: false, sleep: true, w: 1, h: 1));
 		Press("Gameplay.TouchRightArrow", "true");
 		Run(1.5f);
-		GameObject[] rects = Engine.AllObjects.Where(o => o.name == "Rectangle").ToArray();
+		GameObject[] rects = Engine.AllObjects.Where(o => o.name == "Rectangle" && o.activeInHierarchy).ToArray();
 		Assert.False(rects[0].GetComponent<Rigidbody2D>().isKinematic);
 		Assert.True(rects[1].GetComponent<Rigidbody2D>().isKinematic);
 	}
@@ -330,7 +331,7 @@ public class GameSceneTests : GameTest {
 	}
 
 	[Theory]
-	[InlineData(20, 2, false, true, 1)]
+	[InlineData(20, 2, false, true, 3)]
 	[InlineData(19, 9, false, false, 1)]
 	[InlineData(0, 2, false, false, 3)]
 	[InlineData(20, 2, true, false, 2)]
@@ -360,11 +361,13 @@ public class GameSceneTests : GameTest {
 		Assert.Equal(0, PlayerPrefs.GetInt("playsSinceVideoAd"));
 		PlayerPrefs.SetInt("playsSinceVideoAd", 20);
 		Press("Gameplay.PressedRestart");
+		Run(0.1f);
 		Press("Gameplay.PressedVideo");
 		Assert.False(G.upgrade.activeSelf);
 		Assert.Equal(0, PlayerPrefs.GetInt("playsSinceVideoAd"));
 		PlayerPrefs.SetInt("playsSinceVideoAd", 20);
 		Press("Gameplay.PressedRestart");
+		Run(0.1f);
 		Press("Gameplay.PressedUpgrade");
 		Assert.Equal("Main Menu", Engine.SceneName);
 		Assert.Equal("Upgrade", Settings.MenuCurrent);

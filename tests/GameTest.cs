@@ -21,7 +21,12 @@ public abstract class GameTest : IDisposable {
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly)) {
 				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 			}
-			t.TypeInitializer?.Invoke(null, null);
+			if (t.TypeInitializer == null) continue;
+			var init = new System.Reflection.Emit.DynamicMethod("init", null, Type.EmptyTypes, t.Module, true);
+			var il = init.GetILGenerator();
+			il.Emit(System.Reflection.Emit.OpCodes.Call, t.TypeInitializer);
+			il.Emit(System.Reflection.Emit.OpCodes.Ret);
+			init.Invoke(null, null);
 		}
 		Settings.host = "http://127.0.0.1:9/";
 		Scenes.Register();

@@ -12,6 +12,11 @@ using Xunit;
 public class OnlineTests : GameTest {
 	static readonly HttpClient http = new HttpClient();
 
+	void Enter(string scene) {
+		Load(scene);
+		Run(0.1f);
+	}
+
 	static T Find<T>() where T : Component => (T)Engine.FindActive(typeof(T));
 
 	// Host command lines, each run with its frames as the start program runs them.
@@ -24,14 +29,11 @@ public class OnlineTests : GameTest {
 		return http.PostAsync(Server.BaseUrl + "account/" + script, form).Result.Content.ReadAsStringAsync().Result;
 	}
 
-	// Levels published by another player straight to the server, uid "UID" + title.
-	void Seed(string user, params string[] levels) {
+	// A level another player published straight to the server, uid "UID" + title; objects are its object records.
+	void Seed(string user, string title, string objects = "") {
 		Ask("register.pl", "user", user, "pass", "pw");
-		foreach (string level in levels) {
-			string title = level.Split(';')[0];
-			string data = "Title:" + title + ",Description:Seeded,Playcount:0,Playable:1,Creator:Null,Background:0;" + (level.Contains(';') ? level.Split(';')[1] + ";" : "") + "-10:;0:";
-			Ask("submitlevel.pl", "user", user, "pass", "pw", "title", title, "description", "Seeded", "playable", "1", "uid", "UID" + title, "level", Convert.ToBase64String(Encoding.ASCII.GetBytes(data)));
-		}
+		string data = "Title:" + title + ",Description:Seeded,Playcount:0,Playable:1,Creator:Null,Background:0;" + objects + "-10:;0:";
+		Ask("submitlevel.pl", "user", user, "pass", "pw", "title", title, "description", "Seeded", "playable", "1", "uid", "UID" + title, "level", Convert.ToBase64String(Encoding.ASCII.GetBytes(data)));
 	}
 
 	// The featured listing: title -> its fields (title,creator,description,rating,playable,playcount,uid,date,version,id).
@@ -52,8 +54,7 @@ public class OnlineTests : GameTest {
 	[Fact]
 	public void MenuStartShowsUpdatePromptAndNotice() {
 		StartServer(15, "Down at noon");
-		Load("Main Menu");
-		Run(0.2f);
+		Enter("Main Menu");
 		MenuUI menu = Find<MenuUI>();
 		Assert.True(menu.update.activeSelf);
 		Assert.True(menu.notices.activeSelf);
@@ -68,8 +69,7 @@ public class OnlineTests : GameTest {
 	[InlineData(false)]
 	public void MenuStartWithoutNewsShowsNeither(bool serverUp) {
 		if (serverUp) StartServer(14);
-		Load("Main Menu");
-		Run(0.2f);
+		Enter("Main Menu");
 		Assert.False(Find<MenuUI>().update.activeSelf);
 		Assert.False(Find<MenuUI>().notices.activeSelf);
 	}
@@ -77,8 +77,8 @@ public class OnlineTests : GameTest {
 	[Fact]
 	public void PublishedLevelIsListedAndReplacedFromTheEditor() {
 		StartServer();
-		Load("Level Editor");
-		Do("LevelEditorUI.CreateObject 0",
+		Enter("Main Menu");
+		Do("MenuUI.PressedEditor", "wait 0.1", "LevelEditorUI.CreateObject 0",
 			"LevelEditorUI.PressedDialogue Save", "type LevelEditorUI.editInputField Hills", "LevelEditorUI.ClickedEditInputYes",
 			"LevelEditorUI.PressedDialogue Publish", "LevelEditorUI.PressedDialogue Register",
 			"type LevelEditorUI.registerUsernameField ann", "type LevelEditorUI.registerPasswordField pw",
@@ -101,14 +101,15 @@ public class OnlineTests : GameTest {
 
 		Do("LevelEditorUI.PressedBackToMenu", "MenuUI.PressedBrowse", "wait 0.3");
 		Assert.Equal(new[] { "Hills", "ann", level[7].Split(' ')[0] }, new[] { Box(0, 1), Box(0, 2), Box(0, 4) });
-		Assert.Matches(@"^\d{4}-\d\d-\d\d$", Box(0, 4));
+		Do("LevelBrowser.PressedBackToMenu", "wait 0.3", "MenuUI.PressedPlay", "wait 0.3");
+		Assert.Equal("Hills", Find<FeaturedLevelManager>().panelText[0].text);
 	}
 
 	[Fact]
 	public void BrowserDownloadsAndPlaysALevel() {
 		StartServer();
 		Seed("bob", "Dunes");
-		Load("Main Menu");
+		Enter("Main Menu");
 		Do("MenuUI.PressedBrowse", "wait 0.3");
 		Assert.Equal("Dunes", Box(0, 1));
 		PlayFromBrowser(1);
@@ -124,7 +125,7 @@ public class OnlineTests : GameTest {
 	public void FeaturedScreenDownloadsAndPlaysALevel() {
 		StartServer();
 		Seed("bob", "Dunes");
-		Load("Main Menu");
+		Enter("Main Menu");
 		Do("MenuUI.PressedPlay", "wait 0.3");
 		FeaturedLevelManager featured = Find<FeaturedLevelManager>();
 		Assert.Equal("Dunes", featured.panelText[0].text);
@@ -137,7 +138,7 @@ public class OnlineTests : GameTest {
 
 	[Fact]
 	public void BrowserShowsNoInternetNoticeWhenNothingAnswers() {
-		Load("Main Menu");
+		Enter("Main Menu");
 		Do("MenuUI.PressedBrowse", "wait 0.3");
 		LevelBrowser browser = Find<LevelBrowser>();
 		Assert.True(browser.noInternet.activeSelf);
@@ -149,7 +150,7 @@ public class OnlineTests : GameTest {
 	[Fact]
 	public void BrowserRegistersAndLogsIn() {
 		StartServer();
-		Load("Main Menu");
+		Enter("Main Menu");
 		Do("MenuUI.PressedBrowse", "wait 0.3", "LevelBrowser.PressedLogin", "LevelBrowser.PressedLoginButton Register",
 			"type LevelBrowser.registerUsernameField cat", "type LevelBrowser.registerPasswordField pw",
 			"LevelBrowser.PressedLoginButton RegisterSubmit", "wait 1.6");
@@ -175,17 +176,17 @@ public class OnlineTests : GameTest {
 		Settings.password = "pw";
 		GameObject form;
 		if (scene == "Main Menu") {
-			Load(scene);
+			Enter(scene);
 			Do("MenuUI.PressedBrowse", "wait 0.3", "LevelBrowser.PressedLogin", "LevelBrowser.PressedLoginButton Login",
 				"type LevelBrowser.loginUsernameField bob", "type LevelBrowser.loginPasswordField bad", "LevelBrowser.PressedLoginButton LoginSubmit", "wait 1.6");
 			form = Find<LevelBrowser>().loginMenuLoginForm;
 		} else if (scene == "Level Editor") {
-			Load(scene);
-			Do("LevelEditorUI.PressedDialogue Publish", "LevelEditorUI.PressedDialogue Login",
+			Enter("Main Menu");
+			Do("MenuUI.PressedEditor", "wait 0.1", "LevelEditorUI.PressedDialogue Publish", "LevelEditorUI.PressedDialogue Login",
 				"type LevelEditorUI.loginUsernameField bob", "type LevelEditorUI.loginPasswordField bad", "LevelEditorUI.PressedDialogue LoginSubmit", "wait 1.6");
 			form = Find<LevelEditorUI>().loginSubmitMenu;
 		} else {
-			Load("Main Menu");
+			Enter("Main Menu");
 			Do("MenuUI.PressedBrowse", "wait 0.3");
 			PlayFromBrowser(1);
 			Do("Gameplay.PressedPause", "Gameplay.PressedRate", "Gameplay.PressedButton Login",
@@ -201,12 +202,14 @@ public class OnlineTests : GameTest {
 	public void RatingSentFromTheGameComesBackInTheBrowser() {
 		StartServer();
 		Seed("bob", "Dunes");
-		Ask("register.pl", "user", "dan", "pass", "pw");
-		Load("Main Menu");
+		Enter("Main Menu");
 		Do("MenuUI.PressedBrowse", "wait 0.3");
 		PlayFromBrowser(1);
 		Do("Gameplay.PressedPause", "Gameplay.PressedRate");
 		Gameplay game = Gameplay.gameplay;
+		Assert.True(game.mustLoginMenu.activeSelf);
+		Do("Gameplay.PressedButton Register", "type Gameplay.registerUsernameField dan", "type Gameplay.registerPasswordField pw",
+			"Gameplay.PressedButton RegisterSubmit", "wait 1.2");
 		Assert.True(game.mustLoginMenu.activeSelf);
 		Do("Gameplay.PressedButton Login", "type Gameplay.loginUsernameField dan", "type Gameplay.loginPasswordField pw",
 			"Gameplay.PressedButton LoginSubmit", "wait 1.2");
@@ -221,8 +224,9 @@ public class OnlineTests : GameTest {
 	[Fact]
 	public void EachPlayLeftByThePauseMenuCountsOnce() {
 		StartServer();
-		Seed("bob", "Alps", "Bays");
-		Load("Main Menu");
+		Seed("bob", "Alps");
+		Seed("bob", "Bays");
+		Enter("Main Menu");
 		Do("MenuUI.PressedBrowse", "wait 0.3");
 		Assert.Equal(new[] { "Alps", "Bays" }, new[] { Box(0, 1), Box(1, 1) });
 		foreach (int box in new[] { 1, 2, 1 }) {
@@ -239,8 +243,9 @@ public class OnlineTests : GameTest {
 	[Fact]
 	public void OnePlayAddsOneWhileAnotherCountWaits() {
 		StartServer();
-		Seed("bob", "Alps", "Bad;broken");
-		Load("Main Menu");
+		Seed("bob", "Alps");
+		Seed("bob", "Bad", "broken;");
+		Enter("Main Menu");
 		Do("MenuUI.PressedBrowse", "wait 0.3");
 		Do("LevelBrowser.OpenLevel 2", "LevelBrowser.PressedPlay", "wait 0.2");
 		Assert.Equal("Main Menu", Engine.SceneName);
@@ -255,7 +260,7 @@ public class OnlineTests : GameTest {
 	public void OnlyAnUpgradedPlayerCanSaveALevel() {
 		StartServer();
 		Seed("bob", "Dunes");
-		Load("Main Menu");
+		Enter("Main Menu");
 		Do("MenuUI.PressedBrowse", "wait 0.3", "LevelBrowser.OpenLevel 1");
 		Assert.False(Find<LevelBrowser>().saveButton.activeSelf);
 

@@ -12,7 +12,8 @@ namespace Holoville.HOTween {
 
 	public class Tweener {
 		internal object target;
-		internal float duration, elapsed;
+		internal float duration;
+		internal double elapsed;
 		internal List<(Func<object> get, Action<object> set, object from, object to)> props = new List<(Func<object>, Action<object>, object, object)>();
 	}
 
@@ -39,7 +40,7 @@ namespace Holoville.HOTween {
 			foreach (Tweener tw in tweens.ToArray()) {
 				if (tw.target is UnityEngine.Object o && !o) { tweens.Remove(tw); continue; }
 				tw.elapsed += dt;
-				float k = tw.duration <= 0 ? 1f : Math.Min(1f, tw.elapsed / tw.duration);
+				float k = tw.duration <= 0 ? 1f : (float)Math.Min(1.0, tw.elapsed / tw.duration + 1e-9);
 				float e = -k * (k - 2f);
 				foreach (var p in tw.props) p.set(Lerp(p.from, p.to, e, k >= 1f));
 				if (k >= 1f) tweens.Remove(tw);

@@ -52,7 +52,7 @@ namespace UnityEngine {
 		public bool isPlaying;
 		public void Play() { playCount++; isPlaying = true; }
 	}
-	public static class AudioListener {
+	public sealed class AudioListener : Behaviour {
 		public static float volume = 1f;
 		public static bool pause;
 	}

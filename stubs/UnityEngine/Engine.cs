@@ -36,8 +36,11 @@ namespace UnityEngine {
 			float dt = realSeconds * Time.timeScale;
 			Time.deltaTime = dt;
 			time += dt;
-			foreach (Behaviour b in Behaviours())
-				if (!b.started && Live(b)) { b.started = true; Send(b, "Start"); }
+			for (bool any = true; any;) {
+				any = false;
+				foreach (Behaviour b in Behaviours())
+					if (!b.started && Live(b)) { b.started = any = true; Send(b, "Start"); }
+			}
 			fixedAcc += dt;
 			while (fixedAcc >= Time.fixedDeltaTime - 1e-9) {
 				fixedAcc -= Time.fixedDeltaTime;
@@ -47,8 +50,8 @@ namespace UnityEngine {
 			}
 			Time.deltaTime = dt;
 			foreach (Behaviour b in Behaviours()) if (b.started && Live(b)) Send(b, "Update");
-			StepCoroutines();
 			tweenStep?.Invoke(dt);
+			StepCoroutines();
 			foreach (var p in pendingDestroys.ToArray())
 				if (p.at <= time + 1e-9) { pendingDestroys.Remove(p); DestroyNow(p.obj); }
 			objects.RemoveAll(g => g.destroyed);

@@ -146,6 +146,6 @@ namespace UnityEngine {
 	public static class Random {
 		static System.Random rng = new System.Random();
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
-		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
+		public static float Range(float min, float max) => min + rng.Next(16777217) / 16777216f * (max - min);
 	}
 }

@@ -12,7 +12,7 @@ namespace UnityEngine {
 	}
 
 	public sealed class WWW {
-		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task task;
 		volatile bool done;
 		string body = "", err;
