@@ -62,9 +62,10 @@ public static class Commands {
 	/// <summary>A button's OnClick: calls Type.Method on the first active component of that type.</summary>
 	public static object Press(string target, params string[] args) {
 		int dot = target.IndexOf('.');
-		Component c = Engine.FindActive(FindType(target.Substring(0, dot)));
+		Component c = Engine.FindActive(FindType(target.Substring(0, dot)) ?? throw new ArgumentException("no type " + target));
 		if (c == null) throw new InvalidOperationException("no active " + target.Substring(0, dot));
-		MethodInfo m = c.GetType().GetMethods().First(x => x.Name == target.Substring(dot + 1) && (x.GetParameters().Any(p => p.ParameterType == typeof(BaseEventData)) ? 2 : x.GetParameters().Length) == args.Length);
+		MethodInfo m = c.GetType().GetMethods().First(x => x.Name == target.Substring(dot + 1) && (x.GetParameters().Any(p => p.ParameterType == typeof(BaseEventData)) ? 2 : x.GetParameters().Length) == Math.Min(args.Length, x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType == typeof(string) ? 1 : args.Length));
+		if (m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(string)) args = new[] { string.Join(" ", args) };
 		object[] values = m.GetParameters().Select((p, i) => p.ParameterType == typeof(BaseEventData)
 			? new PointerEventData(null) { position = new Vector2(float.Parse(args[0], CultureInfo.InvariantCulture), float.Parse(args[1], CultureInfo.InvariantCulture)) }
 			: Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
@@ -76,26 +77,27 @@ public static class Commands {
 	/// <summary>The value at Type.field[.member…] of the first active component of that type, or of a static field.</summary>
 	public static object Resolve(string path) {
 		string[] parts = path.Split('.');
-		Type type = FindType(parts[0]);
+		int n = 1;
+		while (n < parts.Length && FindType(string.Join(".", parts.Take(n))) == null) n++;
+		Type type = FindType(string.Join(".", parts.Take(n))) ?? throw new ArgumentException("no type in " + path);
 		object value = typeof(Component).IsAssignableFrom(type) ? Engine.FindActive(type) : null;
-		foreach (string name in parts.Skip(1)) {
+		foreach (string name in parts.Skip(n)) {
 			Type t = value?.GetType() ?? type;
 			if (value is IList list && int.TryParse(name, out int index)) { value = list[index]; continue; }
 			FieldInfo fi = t.GetField(name, Members);
-			value = fi != null ? fi.GetValue(value) : t.GetProperty(name, Members).GetValue(value);
+			value = fi != null ? fi.GetValue(value) : (t.GetProperty(name, Members) ?? throw new ArgumentException("no member " + name)).GetValue(value);
 		}
 		return value;
 	}
 
 	static string Format(object value) {
-		if (value is IEnumerable items && !(value is string)) return "[" + string.Join(", ", items.Cast<object>().Select(Format)) + "]";
 		if (value is UnityEngine.Object o && o != null) return o.name;
+		if (value is IEnumerable items && !(value is string)) return "[" + string.Join(", ", items.Cast<object>().Select(Format)) + "]";
 		return value == null ? "null" : Convert.ToString(value, CultureInfo.InvariantCulture);
 	}
 
 	static Type FindType(string name) {
-		return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null)
-			?? throw new ArgumentException("no type " + name);
+		return AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(t => t != null);
 	}
 
 	// Fingers moving from their start to their end points over the frames: Began, Moved…, Ended.

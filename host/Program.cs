@@ -31,7 +31,12 @@ public static class Program {
 				if (lines.TryTake(out string line)) command = Commands.Run(line).GetEnumerator();
 				else if (lines.IsCompleted) break;
 			}
-			if (command != null && !command.MoveNext()) command = null;
+			try {
+				if (command != null && !command.MoveNext()) command = null;
+			} catch (Exception e) {
+				Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+				command = null;
+			}
 			Engine.Frame();
 			Console.Out.Flush();
 			frame++;

@@ -100,11 +100,6 @@ public class EditorTests : GameTest {
 		Press("LevelEditorUI.dragCrosshair", "564", "500");
 		Press("LevelEditorUI.CloseColorPicker");
 		Assert.Equal(new Color(1, 0, 0, 0.5f), t.shapeOutline.color);
-		Do("drag 1318 392 700 540");
-		Press("LevelEditorUI.tappedLockScale");
-		Do("pinch 100");
-		Assert.Equal(55, t.myWidth);
-		Do("type LevelEditorUI.widthInput 5");
 
 		Do("click 825 540");
 		Assert.Null(Ui.selectedObj);
@@ -114,6 +109,19 @@ public class EditorTests : GameTest {
 		Assert.Null(Ui.selectedPlayerObj);
 		Do("pinch 100");
 		Assert.True(Ui.cam.orthographicSize < 40);
+	}
+
+	[Fact]
+	public void PinchScalesASelectedObjectOnlyWhenScaleIsUnlocked() {
+		Open();
+		Ui.spawnPos.transform.position = new Vector3(-200 / 13.5f, 0, 0);
+		Press("LevelEditorUI.CreateObject", "0");
+		Do("click 760 540");
+		Do("pinch 100");
+		Assert.Equal((10, 10, 40f), (Objects[0].myWidth, Objects[0].myHeight, Ui.cam.orthographicSize));
+		Press("LevelEditorUI.tappedLockScale");
+		Do("pinch 100");
+		Assert.Equal((60, 60, 40f), (Objects[0].myWidth, Objects[0].myHeight, Ui.cam.orthographicSize));
 	}
 
 	[Theory]
