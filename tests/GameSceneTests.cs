@@ -338,7 +338,11 @@ public class GameSceneTests : GameTest {
 	public void UpgradeBoxAfterTwentyPlaysAndInterstitialCount(int videoPlays, int interPlays, bool upgraded, bool box, int interAfter) {
 		PlayerPrefs.SetInt("playsSinceVideoAd", videoPlays);
 		PlayerPrefs.SetInt("playsSinceInterAd", interPlays);
-		Settings.isUpgraded = upgraded;
+		if (upgraded) {
+			Soomla.Store.StoreInventory.GiveItem("upgrade1", 1);
+			Load("Main Menu");
+			Soomla.Store.StoreInventory.GiveItem("upgrade1", -1);
+		}
 		Play();
 		Assert.Equal(box, G.upgrade.activeSelf);
 		Assert.Equal(box ? 0.0001f : 1f, Time.timeScale);
