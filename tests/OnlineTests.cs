@@ -137,6 +137,24 @@ public class OnlineTests : GameTest {
 	}
 
 	[Fact]
+	public void BrowserSortsPagesSearchesByAuthorAndGoesOffline() {
+		StartServer();
+		for (int i = 0; i < 10; i++) Seed("ann", "A" + i);
+		Seed("bob", "Bob ride");
+		Enter("Main Menu");
+		Do("MenuUI.PressedBrowse", "wait 0.3", "LevelBrowser.PressedFilter Title", "wait 0.3", "LevelBrowser.PressedFilter Title", "wait 0.3");
+		Assert.Equal(new[] { "A0", "A8" }, new[] { Box(0, 1), Box(8, 1) });
+		Do("LevelBrowser.PressedNext", "wait 0.3");
+		Assert.Equal(new[] { "A9", "Bob ride", "" }, new[] { Box(0, 1), Box(1, 1), Box(2, 1) });
+		Assert.False(Find<LevelBrowser>().nextArrow.activeSelf);
+		Do("LevelBrowser.PressedSearch", "LevelBrowser.NextSearchBy", "type LevelBrowser.searchInput BO", "LevelBrowser.SearchKeyword", "wait 0.3");
+		Assert.Equal(new[] { "Bob ride", "bob", "" }, new[] { Box(0, 1), Box(0, 2), Box(1, 1) });
+		Do("LevelBrowser.PressedBackToMenu", "wait 0.3", "MenuUI.PressedOptions", "Options.PressedOffline", "Options.PressedBackToMenu", "wait 0.3", "MenuUI.PressedBrowse", "wait 0.3");
+		Assert.True(Find<LevelBrowser>().offlineMode.activeSelf);
+		Assert.Equal("", Box(0, 1));
+	}
+
+	[Fact]
 	public void BrowserShowsNoInternetNoticeWhenNothingAnswers() {
 		Enter("Main Menu");
 		Do("MenuUI.PressedBrowse", "wait 0.3");
