@@ -59,12 +59,14 @@ public static class Commands {
 		}
 	}
 
-	/// <summary>A button's OnClick: calls Type.Method on the first active component of that type.</summary>
+	/// <summary>A button's OnClick: calls Type.Method on the first active component of that type
+	/// (on a class that is no component, on its Instance, or statically).</summary>
 	public static object Press(string target, params string[] args) {
-		int dot = target.IndexOf('.');
-		Component c = Engine.FindActive(FindType(target.Substring(0, dot)) ?? throw new ArgumentException("no type " + target));
-		if (c == null) throw new InvalidOperationException("no active " + target.Substring(0, dot));
-		MethodInfo m = c.GetType().GetMethods().First(x => x.Name == target.Substring(dot + 1) && (x.GetParameters().Any(p => p.ParameterType == typeof(BaseEventData)) ? 2 : x.GetParameters().Length) == Math.Min(args.Length, x.GetParameters().Length == 1 && x.GetParameters()[0].ParameterType == typeof(string) ? 1 : args.Length));
+		int dot = target.LastIndexOf('.');
+		Type type = FindType(target.Substring(0, dot)) ?? throw new ArgumentException("no type " + target);
+		object c = !typeof(Component).IsAssignableFrom(type) ? type.GetProperty("Instance")?.GetValue(null)
+			: Engine.FindActive(type) ?? throw new InvalidOperationException("no active " + type.Name);
+		MethodInfo m = (c?.GetType() ?? type).GetMethods().First(x => x.Name == target.Substring(dot + 1) && Takes(x.GetParameters(), args.Length));
 		if (m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(string)) args = new[] { string.Join(" ", args) };
 		object[] values = m.GetParameters().Select((p, i) => p.ParameterType == typeof(BaseEventData)
 			? new PointerEventData(null) { position = new Vector2(float.Parse(args[0], CultureInfo.InvariantCulture), float.Parse(args[1], CultureInfo.InvariantCulture)) }
@@ -72,6 +74,12 @@ public static class Commands {
 		object result = m.Invoke(c, values);
 		if (result is IEnumerator routine) ((MonoBehaviour)c).StartCoroutine(routine);
 		return result;
+	}
+
+	// A BaseEventData takes X Y; a single string takes the rest of the line.
+	static bool Takes(ParameterInfo[] p, int count) {
+		if (p.Any(x => x.ParameterType == typeof(BaseEventData))) return count == 2;
+		return p.Length == count || (p.Length == 1 && p[0].ParameterType == typeof(string) && count > 1);
 	}
 
 	/// <summary>The value at Type.field[.member…] of the first active component of that type, or of a static field.</summary>

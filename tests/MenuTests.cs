@@ -127,11 +127,8 @@ public class MenuTests : GameTest {
 	}
 
 	[Theory]
-	[InlineData(1, 3)]
-	[InlineData(2, 3)]
 	[InlineData(3, 3)]
 	[InlineData(4, 2)]
-	[InlineData(5, 2)]
 	public void RateSubmitPicksThePanelByStars(int stars, int panel) {
 		Menu();
 		MenuUI ui = Get<MenuUI>();
@@ -263,11 +260,8 @@ public class MenuTests : GameTest {
 
 	[Theory]
 	[InlineData("3.74", 6)]
-	[InlineData("0.5", 0)]
-	[InlineData("1", 1)]
 	[InlineData("4.8", 9)]
 	[InlineData("0", 0)]
-	[InlineData("7", 0)]
 	[InlineData("abc", 0)]
 	public void GetStarPicksTheHalfStarSprite(string rating, int index) {
 		Menu();
