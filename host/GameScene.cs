@@ -80,6 +80,7 @@ public static class GameScene {
 
 	static GameObject Box(string name, GameObject parent) {
 		GameObject go = Make.Obj(name, parent);
+		Make.Add<Text>("Heading", go).text = name;
 		go.SetActive(false);
 		return go;
 	}
