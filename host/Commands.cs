@@ -60,13 +60,14 @@ public static class Commands {
 	}
 
 	/// <summary>A button's OnClick: calls Type.Method on the first active component of that type
-	/// (on a class that is no component, on its Instance, or statically).</summary>
+	/// (or, for one of the game's classes that is no component, on its Instance).</summary>
 	public static object Press(string target, params string[] args) {
 		int dot = target.LastIndexOf('.');
 		Type type = FindType(target.Substring(0, dot)) ?? throw new ArgumentException("no type " + target);
-		object c = !typeof(Component).IsAssignableFrom(type) ? type.GetProperty("Instance")?.GetValue(null)
-			: Engine.FindActive(type) ?? throw new InvalidOperationException("no active " + type.Name);
-		MethodInfo m = (c?.GetType() ?? type).GetMethods().First(x => x.Name == target.Substring(dot + 1) && Takes(x.GetParameters(), args.Length));
+		object c = typeof(Component).IsAssignableFrom(type) ? Engine.FindActive(type)
+			: type.Assembly == typeof(Settings).Assembly ? type.GetProperty("Instance")?.GetValue(null) : null;
+		if (c == null) throw new InvalidOperationException("no active " + type.Name);
+		MethodInfo m = c.GetType().GetMethods().First(x => x.Name == target.Substring(dot + 1) && Takes(x.GetParameters(), args.Length));
 		if (m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(string)) args = new[] { string.Join(" ", args) };
 		object[] values = m.GetParameters().Select((p, i) => p.ParameterType == typeof(BaseEventData)
 			? new PointerEventData(null) { position = new Vector2(float.Parse(args[0], CultureInfo.InvariantCulture), float.Parse(args[1], CultureInfo.InvariantCulture)) }

@@ -31,7 +31,6 @@ public static class Make {
 	static object Placeholder(Type type, string name, GameObject parent) {
 		if (type == typeof(GameObject)) return Obj(name, parent);
 		if (typeof(Component).IsAssignableFrom(type)) return Obj(name, parent, type).GetComponent(type);
-		if (type == typeof(Texture2D)) return new Texture2D(16, 16);
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type)) return Activator.CreateInstance(type);
 		if (type.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(type.GetElementType())) return Array.CreateInstance(type.GetElementType(), 0);
 		return null;

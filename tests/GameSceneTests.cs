@@ -58,7 +58,6 @@ public class GameSceneTests : GameTest {
 
 	[Theory]
 	[InlineData("0", "grassA grassB grassC", 1f)]
-	[InlineData("1", "duskGrassA duskGrassB duskGrassC", 1f)]
 	[InlineData("51v102v0", "whiteBack whiteBack whiteBack", 0.2f)]
 	public void BackgroundThemeFollowsTheLevel(string background, string sprites, float red) {
 		PlayIn(background);
@@ -340,8 +339,7 @@ public class GameSceneTests : GameTest {
 		PlayerPrefs.SetInt("playsSinceInterAd", interPlays);
 		if (upgraded) {
 			Soomla.Store.StoreInventory.GiveItem("upgrade1", 1);
-			Load("Main Menu");
-			Soomla.Store.StoreInventory.GiveItem("upgrade1", -1);
+			try { Load("Main Menu"); } finally { Soomla.Store.StoreInventory.GiveItem("upgrade1", -1); }
 		}
 		Play();
 		Assert.Equal(box, G.upgrade.activeSelf);

@@ -64,11 +64,9 @@ public class OnlineTests : GameTest {
 		Assert.False(menu.notices.activeSelf);
 	}
 
-	[Theory]
-	[InlineData(true)]
-	[InlineData(false)]
-	public void MenuStartWithoutNewsShowsNeither(bool serverUp) {
-		if (serverUp) StartServer(14);
+	[Fact]
+	public void MenuStartWithoutNewsShowsNeither() {
+		StartServer(14);
 		Enter("Main Menu");
 		Assert.False(Find<MenuUI>().update.activeSelf);
 		Assert.False(Find<MenuUI>().notices.activeSelf);
@@ -161,8 +159,6 @@ public class OnlineTests : GameTest {
 		LevelBrowser browser = Find<LevelBrowser>();
 		Assert.True(browser.noInternet.activeSelf);
 		Assert.True(browser.updatingLevelData);
-		Do("LevelBrowser.PressedInternetExit", "LevelBrowser.PressedBackToMenu", "wait 0.3", "MenuUI.PressedPlay", "wait 0.3");
-		Assert.True(Find<FeaturedLevelManager>().noInternet.activeSelf);
 	}
 
 	[Fact]

@@ -12,23 +12,11 @@ namespace Soomla.Store {
 	}
 
 	public class PurchaseWithMarket {
-		public string ProductId;
-		public double Price;
-		public PurchaseWithMarket(string productId, double price) {
-			ProductId = productId;
-			Price = price;
-		}
+		public PurchaseWithMarket(string productId, double price) { }
 	}
 
 	public abstract class PurchasableVirtualItem {
-		public string Name, Description, ItemId;
-		public PurchaseWithMarket PurchaseType;
-		protected PurchasableVirtualItem(string name, string description, string itemId, PurchaseWithMarket purchaseType) {
-			Name = name;
-			Description = description;
-			ItemId = itemId;
-			PurchaseType = purchaseType;
-		}
+		protected PurchasableVirtualItem(string name, string description, string itemId, PurchaseWithMarket purchaseType) { }
 	}
 
 	public abstract class VirtualGood : PurchasableVirtualItem {
@@ -44,12 +32,7 @@ namespace Soomla.Store {
 	public class VirtualCurrencyPack { }
 
 	public class VirtualCategory {
-		public string Name;
-		public List<string> GoodItemIds;
-		public VirtualCategory(string name, List<string> goodItemIds) {
-			Name = name;
-			GoodItemIds = goodItemIds;
-		}
+		public VirtualCategory(string name, List<string> goodItemIds) { }
 	}
 
 	public static class StoreEvents {

@@ -14,8 +14,8 @@ namespace UnityEngine {
 	public sealed class Sprite : Object { }
 
 	public sealed class ParticleSystem : Component {
-		public bool isPlaying, enableEmission = true;
-		public void Play() { isPlaying = true; }
+		public bool enableEmission = true;
+		public void Play() { }
 	}
 
 	public sealed class TextMesh : Component {
@@ -49,8 +49,7 @@ namespace UnityEngine {
 		public AudioClip clip;
 		public float volume = 1f;
 		public int playCount;
-		public bool isPlaying;
-		public void Play() { playCount++; isPlaying = true; }
+		public void Play() { playCount++; }
 	}
 	public sealed class AudioListener : Behaviour {
 		public static float volume = 1f;

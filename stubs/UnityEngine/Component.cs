@@ -33,7 +33,7 @@ namespace UnityEngine {
 				MethodInfo m = t.GetMethod(methodName, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 				if (m != null) return StartCoroutine((IEnumerator)m.Invoke(this, null));
 			}
-			Debug.Log("Coroutine '" + methodName + "' couldn't be started!");
+			Debug.Log("no coroutine named " + methodName);
 			return null;
 		}
 	}

@@ -77,7 +77,6 @@ namespace UnityEngine {
 			Time.timeScale = 1f;
 			Time.deltaTime = 0;
 			Input.SetTouches();
-			Input.axes.Clear();
 			PlayerPrefs.cache = null;
 			Physics2D.Clear();
 		}
@@ -179,7 +178,7 @@ namespace UnityEngine {
 		// Coroutines: run at once up to the first yield, then resumed each frame after Update.
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
 			if (!owner.gameObject.activeInHierarchy) {
-				Debug.Log("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+				Debug.Log("no coroutine on inactive " + owner.name);
 				return null;
 			}
 			var co = new Coroutine { owner = owner };

@@ -12,14 +12,12 @@ namespace UnityEngine {
 	public static class Input {
 		static Touch[] current = new Touch[0];
 		static Vector3 mouse;
-		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
 		public static void SetTouches(params Touch[] touches) {
 			current = touches ?? new Touch[0];
 			if (current.Length > 0) mouse = current[0].position;
 		}
-		public static void SetAxis(string name, float value) { axes[name] = value; }
-		public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0f;
+		public static float GetAxis(string name) => 0f;
 		public static int touchCount => current.Length;
 		public static Touch[] touches => (Touch[])current.Clone();
 		public static Touch GetTouch(int index) => current[index];

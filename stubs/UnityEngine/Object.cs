@@ -30,11 +30,5 @@ namespace UnityEngine {
 		}
 		public static Object FindObjectOfType(Type type) => Engine.FindActive(type);
 		public static Object Instantiate(Object original) => Engine.Clone(original);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			Object o = Engine.Clone(original);
-			Transform t = o is GameObject g ? g.transform : (o as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return o;
-		}
 	}
 }

@@ -46,12 +46,10 @@ namespace UnityEngine {
 	public sealed class PolygonCollider2D : Collider2D { }
 
 	public struct ContactPoint2D {
-		public Vector2 point, normal;
+		public Vector2 normal;
 	}
 	public class Collision2D {
 		public GameObject gameObject;
-		public Collider2D collider;
-		public Rigidbody2D rigidbody;
 		public Vector2 relativeVelocity;
 		public ContactPoint2D[] contacts;
 	}
@@ -130,11 +128,10 @@ namespace UnityEngine {
 						Vector2 ca = (amin + amax) / 2f, cb = (bmin + bmax) / 2f;
 						float ox = Math.Min(amax.x, bmax.x) - Math.Max(amin.x, bmin.x), oy = Math.Min(amax.y, bmax.y) - Math.Max(amin.y, bmin.y);
 						Vector2 n = ox < oy ? new Vector2(ca.x >= cb.x ? 1 : -1, 0) : new Vector2(0, ca.y >= cb.y ? 1 : -1);
-						Vector2 point = new Vector2((Math.Max(amin.x, bmin.x) + Math.Min(amax.x, bmax.x)) / 2f, (Math.Max(amin.y, bmin.y) + Math.Min(amax.y, bmax.y)) / 2f);
 						Vector2 va = ra == null ? Vector2.zero : ra.velocity, vb = rb == null ? Vector2.zero : rb.velocity;
 						events.Add(() => {
-							Deliver(a, ra, "OnCollisionEnter2D", Hit(b, rb, vb - va, n, point));
-							Deliver(b, rb, "OnCollisionEnter2D", Hit(a, ra, va - vb, -n, point));
+							Deliver(a, ra, "OnCollisionEnter2D", Hit(b, vb - va, n));
+							Deliver(b, rb, "OnCollisionEnter2D", Hit(a, va - vb, -n));
 						});
 					}
 				}
@@ -147,8 +144,8 @@ namespace UnityEngine {
 			foreach (Action e in events) e();
 		}
 
-		static Collision2D Hit(Collider2D other, Rigidbody2D otherBody, Vector2 rel, Vector2 normal, Vector2 point) =>
-			new Collision2D { gameObject = other.gameObject, collider = other, rigidbody = otherBody, relativeVelocity = rel, contacts = new[] { new ContactPoint2D { normal = normal, point = point } } };
+		static Collision2D Hit(Collider2D other, Vector2 rel, Vector2 normal) =>
+			new Collision2D { gameObject = other.gameObject, relativeVelocity = rel, contacts = new[] { new ContactPoint2D { normal = normal } } };
 
 		static void Deliver(Collider2D self, Rigidbody2D body, string msg, object arg) {
 			if (!self || !self.gameObject.activeInHierarchy) return;

@@ -38,10 +38,9 @@ namespace UnityEngine {
 			get => par == null ? lr : par.rotation * lr;
 			set => lr = par == null ? value : Quaternion.Inverse(par.rotation) * value;
 		}
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+		public Vector3 eulerAngles => rotation.eulerAngles;
 		public Vector3 lossyScale => par == null ? ls : Vector3.Scale(par.lossyScale, ls);
 		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
 		public Transform root => par == null ? this : par.root;
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];

@@ -12,18 +12,17 @@ namespace UnityEngine {
 	}
 
 	public sealed class WWW {
-		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(30) };
+		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false, AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(30) };
 		readonly Task task;
 		volatile bool done;
 		string body = "", err;
 
-		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form) {
 			if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri)) { err = "Malformed URL"; done = true; return; }
 			if (!uri.IsLoopback) { err = "Could not resolve host: " + uri.Host; done = true; return; }
 			task = Task.Run(async () => {
 				try {
-					HttpResponseMessage r = form == null ? await client.GetAsync(uri) : await client.PostAsync(uri, new FormUrlEncodedContent(form.fields));
+					HttpResponseMessage r = await client.PostAsync(uri, new FormUrlEncodedContent(form.fields));
 					body = await r.Content.ReadAsStringAsync();
 					if (!r.IsSuccessStatusCode) err = (int)r.StatusCode + " " + r.ReasonPhrase;
 				} catch (Exception e) {
