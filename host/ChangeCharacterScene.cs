@@ -7,7 +7,6 @@ public static class ChangeCharacterScene {
 	public static void Build() {
 		GameObject cam = Make.Obj("Main Camera", null, typeof(Camera));
 		cam.tag = "MainCamera";
-		cam.GetComponent<Camera>().orthographic = true;
 		ChangeCharacter c = Make.Add<ChangeCharacter>("ChangeCharacter");
 		string[] riders = { "Bike", "Scooter", "Wheelchair" };
 		c.characters = new GameObject[3];

@@ -12,6 +12,9 @@ using UnityEngine.UI;
 public static class Commands {
 	const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
+	/// <summary>Type.Method -> the button the game's code shows and hides for it (tied by the scene builders).</summary>
+	public static readonly Dictionary<string, GameObject> Buttons = new Dictionary<string, GameObject>();
+
 	public static IEnumerable<bool> Run(string line) {
 		line = line.Trim();
 		if (line == "" || line.StartsWith("#")) yield break;
@@ -28,13 +31,19 @@ public static class Commands {
 			foreach (var step in Touches(new[] { new Vector2(f(1), f(2)) }, new[] { new Vector2(f(3), f(4)) }, 10)) yield return step;
 			break;
 		case "pinch":
-			float h = 200 + f(1) / 2;
-			foreach (var step in Touches(new[] { new Vector2(760, 540), new Vector2(1160, 540) }, new[] { new Vector2(960 - h, 540), new Vector2(960 + h, 540) }, 10)) yield return step;
+			float h = 200 + f(1) / 2, t = w.Length > 2 ? f(2) / 2 : 0;
+			foreach (var step in Touches(new[] { new Vector2(760, 540), new Vector2(1160, 540) }, new[] { new Vector2(960 - h, 540 + t), new Vector2(960 + h, 540 - t) }, 10)) yield return step;
 			break;
 		case "type":
+			string text = line.Substring(line.IndexOf(w[1]) + w[1].Length).Trim();
+			if (Resolve(w[1]) is Slider slider) {
+				slider.value = float.Parse(text, CultureInfo.InvariantCulture);
+				yield return true;
+				break;
+			}
 			InputField field = (InputField)Resolve(w[1]);
 			field.isFocused = true;
-			field.text = line.Substring(line.IndexOf(w[1]) + w[1].Length).Trim();
+			field.text = field.characterLimit > 0 && text.Length > field.characterLimit ? text.Substring(0, field.characterLimit) : text;
 			yield return true;
 			field.isFocused = false;
 			yield return true;
@@ -67,6 +76,7 @@ public static class Commands {
 		object c = typeof(Component).IsAssignableFrom(type) ? Engine.FindActive(type)
 			: type.Assembly == typeof(Settings).Assembly ? type.GetProperty("Instance")?.GetValue(null) : null;
 		if (c == null) throw new InvalidOperationException("no active " + type.Name);
+		if (Buttons.TryGetValue(target, out GameObject button) && button && !button.activeInHierarchy) throw new InvalidOperationException("the button " + button.name + " is hidden");
 		MethodInfo m = c.GetType().GetMethods().First(x => x.Name == target.Substring(dot + 1) && Takes(x.GetParameters(), args.Length));
 		if (m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == typeof(string)) args = new[] { string.Join(" ", args) };
 		object[] values = m.GetParameters().Select((p, i) => p.ParameterType == typeof(BaseEventData)
@@ -115,7 +125,7 @@ public static class Commands {
 		for (int i = 0; i <= frames + 1; i++) {
 			Vector2[] now = from.Select((a, k) => i > frames || frames == 0 ? to[k] : Vector2.Lerp(a, to[k], (float)i / frames)).ToArray();
 			TouchPhase phase = i == 0 ? TouchPhase.Began : i > frames ? TouchPhase.Ended : TouchPhase.Moved;
-			Input.SetTouches(now.Select((p, k) => new Touch { fingerId = k, position = p, deltaPosition = p - last[k], phase = phase, tapCount = 1 }).ToArray());
+			Input.SetTouches(now.Select((p, k) => new Touch { position = p, deltaPosition = p - last[k], phase = phase }).ToArray());
 			last = now;
 			yield return true;
 		}

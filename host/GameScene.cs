@@ -12,12 +12,10 @@ public static class GameScene {
 	public static void Build() {
 		GameObject cam = Make.Obj("Main Camera", null, typeof(Camera), typeof(AudioListener), typeof(SmoothFollow2D));
 		cam.tag = "MainCamera";
-		cam.GetComponent<Camera>().orthographic = true;
 		cam.GetComponent<Camera>().orthographicSize = 8;
 		cam.transform.position = new Vector3(0, 0, -10);
 
 		GameObject back = Make.Obj("Background Camera", null, typeof(Camera), typeof(CameraControl));
-		back.GetComponent<Camera>().orthographic = true;
 		back.GetComponent<Camera>().orthographicSize = 8;
 		back.transform.position = new Vector3(0, 0, -10);
 		back.GetComponent<CameraControl>().target = cam.transform;

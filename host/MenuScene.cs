@@ -7,7 +7,6 @@ public static class MenuScene {
 	public static void Build() {
 		GameObject cam = Make.Obj("Main Camera", null, typeof(Camera));
 		cam.tag = "MainCamera";
-		cam.GetComponent<Camera>().orthographic = true;
 		BackgroundScroller bg = Make.Add<BackgroundScroller>("Background");
 		bg.backgroundParts = new GameObject[3];
 		for (int i = 0; i < 3; i++) {
@@ -112,6 +111,7 @@ public static class MenuScene {
 		for (int i = 0; i < 11; i++) Make.Obj(playParts[i], b.playMenu, i == 4 || i == 5 || i == 6 || i >= 8 ? typeof(Text) : typeof(Image));
 		b.saveButton = Button("Save", b.playMenu).gameObject;
 		b.saveButton.SetActive(false);
+		Commands.Buttons["LevelBrowser.SaveLevel"] = b.saveButton;
 		b.ratingStars = Sprites(10);
 		b.noInternet = Panel("NoInternet", br, "No internet connection");
 		b.fetchingLevels = Panel("FetchingLevels", br, "Fetching levels...");

@@ -69,9 +69,6 @@ public class Gameplay : MonoBehaviour {
 			backToEditor.gameObject.SetActive (false);
             pauseButton.SetActive(true);
 		}
-		// The test flag is consumed here, so the next play starts as a normal one unless the
-		// editor sets it again.
-		LevelEditorUI.playIsTest = false;
 
 		//Rate
 		if ((!LevelEditorUI.currentLevel.online)) {

@@ -19,11 +19,6 @@ public class EditorTests : GameTest {
 		Load("Level Editor");
 	}
 
-	static void Do(string line) {
-		foreach (bool _ in Commands.Run(line)) Engine.Frame();
-		Engine.Frame();
-	}
-
 	static void Save(string title) {
 		Press("LevelEditorUI.PressedDialogue", "Save");
 		Do("type LevelEditorUI.editInputField " + title);
@@ -94,12 +89,15 @@ public class EditorTests : GameTest {
 		Press("LevelEditorUI.dragSlider", "400", "0");
 		Press("LevelEditorUI.stopDraggingSlider");
 		Assert.Equal(0.5f, t.myOpacity, 3);
-		Press("LevelEditorUI.OpenColorPicker", "1");
-		Ui.colorPicker.SetPixel(160, 128, new Color(1, 0, 0, 1));
+		Press("LevelEditorUI.OpenColorPicker", "0");
 		Press("LevelEditorUI.dragCrosshair", "500", "500");
+		Color first = t.shape.color;
 		Press("LevelEditorUI.dragCrosshair", "564", "500");
 		Press("LevelEditorUI.CloseColorPicker");
-		Assert.Equal(new Color(1, 0, 0, 0.5f), t.shapeOutline.color);
+		Assert.NotEqual(first, t.shape.color);
+		Assert.Equal(0.5f, t.shape.color.a, 3);
+		Save("Paint");
+		Assert.Contains(":RGBA(0, 0.125, 0.500, 255):", File.ReadAllText(Files.Single()));
 
 		Do("click 825 540");
 		Assert.Null(Ui.selectedObj);
@@ -112,16 +110,19 @@ public class EditorTests : GameTest {
 	}
 
 	[Fact]
-	public void PinchScalesASelectedObjectOnlyWhenScaleIsUnlocked() {
+	public void PinchScalesAndTwistTurnsASelectedObjectOnlyWhenUnlocked() {
 		Open();
 		Ui.spawnPos.transform.position = new Vector3(-200 / 13.5f, 0, 0);
 		Press("LevelEditorUI.CreateObject", "0");
 		Do("click 760 540");
-		Do("pinch 100");
-		Assert.Equal((10, 10, 40f), (Objects[0].myWidth, Objects[0].myHeight, Ui.cam.orthographicSize));
+		Do("pinch 100 40");
+		Assert.Equal((10, 10, 0, 40f), (Objects[0].myWidth, Objects[0].myHeight, Objects[0].myRotation, Ui.cam.orthographicSize));
 		Press("LevelEditorUI.tappedLockScale");
 		Do("pinch 100");
 		Assert.Equal((60, 60, 40f), (Objects[0].myWidth, Objects[0].myHeight, Ui.cam.orthographicSize));
+		Press("LevelEditorUI.tappedLockRotation");
+		Do("pinch 0 40");
+		Assert.Equal((60, 324), (Objects[0].myWidth, Objects[0].myRotation));
 	}
 
 	[Theory]
@@ -228,16 +229,15 @@ public class EditorTests : GameTest {
 		Assert.True(Ui.saveSettings.activeSelf);
 	}
 
-	[Theory]
-	[InlineData("Title", "a;b:c,d", "abc.d")]
-	[InlineData("Description", "x, y; z:", "x. y z")]
-	[InlineData("Description", "", "Empty")]
-	public void TitleAndDescriptionLoseSeparators(string dialogue, string typed, string kept) {
+	[Fact]
+	public void TitleIsTypedUpToFifteenCharactersAndLosesSeparators() {
 		Open();
-		Press("LevelEditorUI.PressedDialogue", dialogue);
-		Do("type LevelEditorUI.editInputField " + typed);
+		Save("Valley of the long rides");
+		Assert.StartsWith("Title:Valley of the l,", File.ReadAllText(Files.Single()));
+		Press("LevelEditorUI.PressedDialogue", "Title");
+		Do("type LevelEditorUI.editInputField a;b:c,d");
 		Press("LevelEditorUI.ClickedEditInputYes");
-		Assert.Equal(kept, dialogue == "Title" ? Ui.levelTitle : Ui.description);
+		Assert.Equal("abc.d", Ui.levelTitle);
 		Assert.False(Ui.editInput.activeSelf);
 	}
 

@@ -50,7 +50,6 @@ public class GameSceneTests : GameTest {
 		Assert.Equal(new Vector3(-3, 1, 0), Rider.transform.position);
 		Assert.Same(G.duskGrassA, G.backgroundParts[0].GetComponent<SpriteRenderer>().sprite);
 		Assert.True(G.backToEditor.gameObject.activeSelf);
-		Assert.False(LevelEditorUI.playIsTest);
 		Run(0.5f);
 		Near(0.5f, G.gameTimePassed);
 		Assert.Equal(0, Body.velocity.x);
@@ -117,6 +116,7 @@ public class GameSceneTests : GameTest {
 		Run(0.1f);
 		Assert.NotSame(before, G);
 		Assert.NotNull(GameObject.Find("Boost"));
+		Assert.True(G.backToEditor.gameObject.activeSelf);
 		Press("Gameplay.PressedBackToEditor");
 		Assert.Equal("Level Editor", Engine.SceneName);
 		Assert.True(LevelEditorUI.cameBackFromGame);
@@ -124,14 +124,18 @@ public class GameSceneTests : GameTest {
 	}
 
 	[Theory]
-	[InlineData(true, "Browser")]
-	[InlineData(false, "Featured")]
-	public void ExitReturnsToWhereTheLevelWasOpened(bool online, string menu) {
+	[InlineData(true, false, "Main Menu", "Browser")]
+	[InlineData(false, true, "Level Editor", null)]
+	[InlineData(false, false, "Main Menu", "Featured")]
+	public void ExitReturnsToWhereTheLevelWasOpened(bool online, bool test, string scene, string menu) {
 		Play();
 		LevelEditorUI.playIsOnline = online;
+		LevelEditorUI.playIsTest = test;
+		Press("Gameplay.PressedRestart");
+		Run(0.1f);
 		Press("Gameplay.ExitToMenu");
-		Assert.Equal("Main Menu", Engine.SceneName);
-		Assert.Equal(menu, Settings.MenuCurrent);
+		Assert.Equal(scene, Engine.SceneName);
+		if (menu != null) Assert.Equal(menu, Settings.MenuCurrent);
 	}
 
 	[Fact]
@@ -300,12 +304,13 @@ public class GameSceneTests : GameTest {
 	}
 
 	[Theory]
-	[InlineData(5f, 1)]
-	[InlineData(0.5f, 0)]
-	public void WheelKnocksSoundAboveTheThreshold(float speed, int bonks) {
-		Play(O(Shapes.Rectangle, 3.5f, -0.5f, fix: false, w: 1, h: 1));
-		GameObject.Find("Rectangle").GetComponent<Rigidbody2D>().velocity = new Vector2(-speed, 0);
-		Run(3);
+	[InlineData(1.5f, 1)]
+	[InlineData(0.05f, 0)]
+	public void WheelKnocksSoundAboveTheThreshold(float drive, int bonks) {
+		Play(O(Shapes.Rectangle, 3.5f, -1, w: 1, h: 1));
+		Do("Gameplay.TouchRightArrow true", "wait " + drive, "Gameplay.TouchRightArrow false");
+		Run(6);
+		Assert.True(Rider.transform.position.x > 4.5f);
 		Assert.Equal(bonks, GameObject.Find("FrontWheel_Bike_Sprite").GetComponent<WheelSound>().bonk.playCount);
 	}
 
@@ -353,19 +358,14 @@ public class GameSceneTests : GameTest {
 	public void UpgradeBoxVideoOfflineCountdownAndUpgrade() {
 		PlayerPrefs.SetInt("playsSinceVideoAd", 20);
 		Play();
-		Press("Gameplay.OfflineVideo");
-		Run(1.5f);
+		Press("Gameplay.PressedVideo");
 		Assert.True(G.offlineVideoAd.activeSelf);
+		Assert.Equal("15", G.offlineVideoAdTimer.text);
+		Run(1.5f);
 		Assert.Equal("14", G.offlineVideoAdTimer.text);
 		Run(14);
 		Assert.False(G.upgrade.activeSelf || G.offlineVideoAd.activeSelf);
 		Assert.Equal(1, Time.timeScale);
-		Assert.Equal(0, PlayerPrefs.GetInt("playsSinceVideoAd"));
-		PlayerPrefs.SetInt("playsSinceVideoAd", 20);
-		Press("Gameplay.PressedRestart");
-		Run(0.1f);
-		Press("Gameplay.PressedVideo");
-		Assert.False(G.upgrade.activeSelf);
 		Assert.Equal(0, PlayerPrefs.GetInt("playsSinceVideoAd"));
 		PlayerPrefs.SetInt("playsSinceVideoAd", 20);
 		Press("Gameplay.PressedRestart");

@@ -49,6 +49,14 @@ public abstract class GameTest : IDisposable {
 		return result;
 	}
 
+	// Host command lines, each with its frames and the one after it, as the start program runs them.
+	protected static void Do(params string[] lines) {
+		foreach (string line in lines) {
+			foreach (bool _ in Commands.Run(line)) Engine.Frame();
+			Engine.Frame();
+		}
+	}
+
 	protected static object Show(string path) => Commands.Resolve(path);
 
 	protected static void Run(float seconds) => Engine.Run(seconds);

@@ -114,7 +114,7 @@ public class MenuTests : GameTest {
 		Press("Options.PressedOffline");
 		Assert.Same(o.unticked, o.bloodTick.sprite);
 		Assert.Same(o.ticked, o.offlineTick.sprite);
-		o.slider.value = 0.25f;
+		Do("type Options.slider 0.25");
 		Open("Options.PressedBackToMenu", "Main");
 		Restart();
 		Assert.False(Settings.blood);
@@ -308,7 +308,6 @@ public class MenuTests : GameTest {
 		Assert.Null(SupersonicEvents.onVideoEndEvent);
 		m.enabled = true;
 		Assert.Single(SupersonicEvents.onRewardedVideoAdRewardedEvent.GetInvocationList());
-		SupersonicEvents.onRewardedVideoAdRewardedEvent(new SupersonicPlacement());
 		Load("ChangeCharacter");
 		Assert.Null(SupersonicEvents.onVideoStartEvent);
 	}

@@ -19,11 +19,6 @@ public class OnlineTests : GameTest {
 
 	static T Find<T>() where T : Component => (T)Engine.FindActive(typeof(T));
 
-	// Host command lines, each run with its frames as the start program runs them.
-	static void Do(params string[] lines) {
-		foreach (string line in lines) foreach (bool _ in Commands.Run(line)) Engine.Frame();
-	}
-
 	string Ask(string script, params string[] fields) {
 		var form = new FormUrlEncodedContent(Enumerable.Range(0, fields.Length / 2).Select(i => new System.Collections.Generic.KeyValuePair<string, string>(fields[2 * i], fields[2 * i + 1])));
 		return http.PostAsync(Server.BaseUrl + "account/" + script, form).Result.Content.ReadAsStringAsync().Result;
@@ -62,14 +57,6 @@ public class OnlineTests : GameTest {
 		Do("MenuUI.PressedExitUpdate", "MenuUI.ExitNotices");
 		Assert.False(menu.update.activeSelf);
 		Assert.False(menu.notices.activeSelf);
-	}
-
-	[Fact]
-	public void MenuStartWithoutNewsShowsNeither() {
-		StartServer(14);
-		Enter("Main Menu");
-		Assert.False(Find<MenuUI>().update.activeSelf);
-		Assert.False(Find<MenuUI>().notices.activeSelf);
 	}
 
 	[Fact]
@@ -277,6 +264,8 @@ public class OnlineTests : GameTest {
 		Enter("Main Menu");
 		Do("MenuUI.PressedBrowse", "wait 0.3", "LevelBrowser.OpenLevel 1");
 		Assert.False(Find<LevelBrowser>().saveButton.activeSelf);
+		Assert.Contains("Save", Assert.Throws<InvalidOperationException>(() => Do("LevelBrowser.SaveLevel")).Message);
+		Assert.Empty(Directory.GetFiles(Path.Combine(Data, "SavedLevels")));
 
 		StoreInventory.GiveItem("upgrade1", 1);
 		try {

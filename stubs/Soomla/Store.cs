@@ -3,13 +3,7 @@ using System;
 using System.Collections.Generic;
 
 namespace Soomla.Store {
-	public interface IStoreAssets {
-		int GetVersion();
-		VirtualCurrency[] GetCurrencies();
-		VirtualGood[] GetGoods();
-		VirtualCurrencyPack[] GetCurrencyPacks();
-		VirtualCategory[] GetCategories();
-	}
+	public interface IStoreAssets { }
 
 	public class PurchaseWithMarket {
 		public PurchaseWithMarket(string productId, double price) { }

@@ -32,7 +32,6 @@ namespace UnityEngine {
 	}
 	public sealed class Animation : Behaviour {
 		public AnimationClip clip;
-		public string playing;
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		public AnimationState this[string name] {
 			get {
@@ -40,8 +39,8 @@ namespace UnityEngine {
 				return s;
 			}
 		}
-		public bool Play(string animation) { playing = animation; return true; }
-		public void Stop() { playing = null; }
+		public bool Play(string animation) => true;
+		public void Stop() { }
 	}
 
 	public sealed class AudioClip : Object { }
@@ -66,7 +65,6 @@ namespace UnityEngine {
 	}
 
 	public sealed class Camera : Behaviour {
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public float aspect => (float)Screen.width / Screen.height;
 		public static Camera main {

@@ -260,7 +260,7 @@ namespace UnityEngine {
 			for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType) {
 				bool stub = t.Assembly == typeof(Engine).Assembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-					if (f.IsInitOnly || f.IsNotSerialized || (!stub && !f.IsPublic) || !Serialized(f.FieldType)) continue;
+					if (f.IsInitOnly || (!stub && !f.IsPublic) || !Serialized(f.FieldType)) continue;
 					f.SetValue(dst, CopyValue(f.GetValue(src), map));
 				}
 			}
@@ -268,10 +268,8 @@ namespace UnityEngine {
 
 		static bool Serialized(Type t) {
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
-			if (t.IsValueType) return t.Namespace == "UnityEngine" || t.IsSerializable;
-			if (t.IsArray) return Serialized(t.GetElementType());
-			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialized(t.GetGenericArguments()[0]);
-			return false;
+			if (t.IsValueType) return t.Namespace == "UnityEngine";
+			return t.IsArray && Serialized(t.GetElementType());
 		}
 
 		static object CopyValue(object v, Dictionary<Object, Object> map) {
@@ -279,11 +277,6 @@ namespace UnityEngine {
 			if (v is Array a) {
 				Array copy = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
 				for (int i = 0; i < a.Length; i++) copy.SetValue(CopyValue(a.GetValue(i), map), i);
-				return copy;
-			}
-			if (v is IList l && v.GetType().IsGenericType) {
-				var copy = (IList)Activator.CreateInstance(v.GetType());
-				foreach (object e in l) copy.Add(CopyValue(e, map));
 				return copy;
 			}
 			return v;

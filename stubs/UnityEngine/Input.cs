@@ -4,7 +4,6 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch {
-		public int fingerId, tapCount;
 		public Vector2 position, deltaPosition;
 		public TouchPhase phase;
 	}

@@ -128,7 +128,7 @@ namespace UnityEngine {
 						Vector2 ca = (amin + amax) / 2f, cb = (bmin + bmax) / 2f;
 						float ox = Math.Min(amax.x, bmax.x) - Math.Max(amin.x, bmin.x), oy = Math.Min(amax.y, bmax.y) - Math.Max(amin.y, bmin.y);
 						Vector2 n = ox < oy ? new Vector2(ca.x >= cb.x ? 1 : -1, 0) : new Vector2(0, ca.y >= cb.y ? 1 : -1);
-						Vector2 va = ra == null ? Vector2.zero : ra.velocity, vb = rb == null ? Vector2.zero : rb.velocity;
+						Vector2 va = Motion(ra), vb = Motion(rb);
 						events.Add(() => {
 							Deliver(a, ra, "OnCollisionEnter2D", Hit(b, vb - va, n));
 							Deliver(b, rb, "OnCollisionEnter2D", Hit(a, va - vb, -n));
@@ -142,6 +142,14 @@ namespace UnityEngine {
 				}
 			touching = now;
 			foreach (Action e in events) e();
+		}
+
+		// A body's motion in the world: its own velocity and that of each body carrying it.
+		static Vector2 Motion(Rigidbody2D body) {
+			Vector2 v = Vector2.zero;
+			for (Transform t = body == null ? null : body.transform; t != null; t = t.parent)
+				if (t.gameObject.GetComponent<Rigidbody2D>() is Rigidbody2D r) v += r.velocity;
+			return v;
 		}
 
 		static Collision2D Hit(Collider2D other, Vector2 rel, Vector2 normal) =>

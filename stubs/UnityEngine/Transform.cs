@@ -45,14 +45,8 @@ namespace UnityEngine {
 		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public Transform FindChild(string name) {
-			Transform t = this;
-			foreach (string part in name.Split('/')) {
-				Transform found = null;
-				foreach (Transform c in t.children) if (c.name == part) { found = c; break; }
-				if (found == null) return null;
-				t = found;
-			}
-			return t;
+			foreach (Transform c in children) if (c.name == name) return c;
+			return null;
 		}
 		public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 

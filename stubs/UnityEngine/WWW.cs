@@ -33,7 +33,6 @@ namespace UnityEngine {
 			});
 		}
 
-		public bool isDone => done;
 		public string text => done ? body : "";
 		public string error => done ? err : null;
 
