@@ -38,9 +38,9 @@ public static class EditorScene {
 		ui.mainToggleGreyed = new Color(0.5f, 0.5f, 0.5f, 1);
 		ui.mainToggleActive = new Color(1, 1, 1, 1);
 		ui.colorPicker = new Texture2D(256, 256);
-		// The picker's image, read at 0..256 each way: hue along x, brightness along y.
+		// The picker's image, read at 0..256 each way: red along x, green along y, blue against x.
 		for (int x = 0; x <= 256; x++)
-			for (int y = 0; y <= 256; y++) ui.colorPicker.SetPixel(x, y, Hue(x / 256f, y / 256f));
+			for (int y = 0; y <= 256; y++) ui.colorPicker.SetPixel(x, y, new Color(x / 256f, y / 256f, 1 - x / 256f, 1));
 
 		GameObject canvas = ui.uiContainer = Make.Obj("Canvas");
 		ui.mainToggles = Enumerable.Range(0, 6).Select(i => Make.Add<Image>("Tab " + i, canvas)).ToArray();
@@ -124,12 +124,6 @@ public static class EditorScene {
 		ui.backColour = Make.Add<Image>("Colour", ui.backgroundMenu);
 		ui.backColorCrosshair = Panel("Background Colour Picker", ui.backgroundMenu);
 		ui.crosshairColorBack = Make.Add<Image>("Crosshair", ui.backColorCrosshair).gameObject;
-	}
-
-	// A fully saturated colour of hue h and brightness v, each 0..1.
-	static Color Hue(float h, float v) {
-		float F(float n) { float k = (n + h * 6) % 6; return v * (1 - Mathf.Clamp(System.Math.Min(k, 4 - k), 0, 1)); }
-		return new Color(F(5), F(3), F(1), 1);
 	}
 
 	static GameObject Panel(string name, GameObject parent) {

@@ -97,7 +97,7 @@ public class EditorTests : GameTest {
 		Assert.NotEqual(first, t.shape.color);
 		Assert.Equal(0.5f, t.shape.color.a, 3);
 		Save("Paint");
-		Assert.Contains(":RGBA(0, 0.125, 0.500, 255):", File.ReadAllText(Files.Single()));
+		Assert.Contains(":RGBA(0.625, 0.500, 0.375, 255):", File.ReadAllText(Files.Single()));
 
 		Do("click 825 540");
 		Assert.Null(Ui.selectedObj);

@@ -56,11 +56,9 @@ namespace UnityEngine {
 	}
 
 	public sealed class Texture2D : Object {
-		public int width, height;
-		public Color fill = Color.white;
 		Dictionary<(int, int), Color> pixels = new Dictionary<(int, int), Color>();
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public Color GetPixel(int x, int y) => pixels.TryGetValue((x, y), out Color c) ? c : fill;
+		public Texture2D(int width, int height) { }
+		public Color GetPixel(int x, int y) => pixels.TryGetValue((x, y), out Color c) ? c : Color.white;
 		public void SetPixel(int x, int y, Color color) { pixels[(x, y)] = color; }
 	}
 

@@ -2,7 +2,6 @@
 namespace UnityEngine.UI {
 	public sealed class Text : Behaviour {
 		public string text = "";
-		public Color color = Color.white;
 	}
 	public sealed class Image : Behaviour {
 		public Sprite sprite;
