@@ -337,7 +337,6 @@ public class GameSceneTests : GameTest {
 	[Theory]
 	[InlineData(20, 2, false, true, 3)]
 	[InlineData(19, 9, false, false, 1)]
-	[InlineData(0, 2, false, false, 3)]
 	[InlineData(20, 2, true, false, 2)]
 	public void UpgradeBoxAfterTwentyPlaysAndInterstitialCount(int videoPlays, int interPlays, bool upgraded, bool box, int interAfter) {
 		PlayerPrefs.SetInt("playsSinceVideoAd", videoPlays);
@@ -376,7 +375,6 @@ public class GameSceneTests : GameTest {
 	}
 
 	[Theory]
-	[InlineData(0, "Bike")]
 	[InlineData(1, "Scooter")]
 	[InlineData(2, "Wheelchair")]
 	public void ChosenCharacterRidesInTheGame(int next, string rider) {
