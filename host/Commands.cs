@@ -36,12 +36,13 @@ public static class Commands {
 			break;
 		case "type":
 			string text = line.Substring(line.IndexOf(w[1]) + w[1].Length).Trim();
-			if (Resolve(w[1]) is Slider slider) {
+			object target = Resolve(w[1]);
+			if (target is Slider slider) {
 				slider.value = float.Parse(text, CultureInfo.InvariantCulture);
 				yield return true;
 				break;
 			}
-			InputField field = (InputField)Resolve(w[1]);
+			InputField field = (InputField)target;
 			field.isFocused = true;
 			field.text = field.characterLimit > 0 && text.Length > field.characterLimit ? text.Substring(0, field.characterLimit) : text;
 			yield return true;
