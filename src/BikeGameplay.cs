@@ -409,9 +409,7 @@ public class BikeGameplay : MonoBehaviour {
 
 		}
 
-		// The comparisons above use localPosition but this stores world position, so they only
-		// agree while the player's parent sits at the origin.
-		xPosLast = playerGameObject.transform.position.x;
+		xPosLast = playerGameObject.transform.localPosition.x;
 	}
 
 

@@ -124,12 +124,11 @@ public class FeaturedLevelManager : MonoBehaviour
 
 			yield return download;
 
-			// Another fetch finished while this one waited. Stop here so the shared featured list
-			// is not cleared and filled a second time.
-			if (Settings.fetchedFeatured)
-				yield break;
-
-			if(!string.IsNullOrEmpty(download.error)) {
+			if (Settings.fetchedFeatured) {
+				// Another fetch finished while this one waited. The shared featured list it filled is
+				// kept, not cleared and filled a second time; the levels below are still listed.
+			}
+			else if(!string.IsNullOrEmpty(download.error)) {
 				// The no-internet panel appears only once per session.
 				if (!Settings.displayedInternetWarning)
 				{

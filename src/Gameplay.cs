@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Text;
 using UnityEngine.UI;
 
@@ -472,6 +473,7 @@ public class Gameplay : MonoBehaviour {
 					Debug.Log ("Missing Level");
 					Settings.levelBytes = null;
 					ExitToMenu ();
+					return;
 				}
 				Settings.levelBytes = readText;
 			} else {
@@ -497,7 +499,7 @@ public class Gameplay : MonoBehaviour {
 				TouchObject obj = placeObj.GetComponent<TouchObject> ();
 
 				//Load Position
-				obj.SetPosition (float.Parse (anObject [0]), float.Parse (anObject [1]));
+				obj.SetPosition (float.Parse (anObject [0], CultureInfo.InvariantCulture), float.Parse (anObject [1], CultureInfo.InvariantCulture));
 				//Load Rotation
 				obj.SetRotation (int.Parse (anObject [3]));
 				//Load Static
@@ -508,17 +510,17 @@ public class Gameplay : MonoBehaviour {
 				anObject [6] = anObject [6].Replace ("RGBA(", string.Empty);
 				anObject [6] = anObject [6].Replace (")", string.Empty);
 				string[] a1 = anObject [6].Split (',');
-				obj.UpdateShapeColor (new Color (float.Parse (a1 [0]), float.Parse (a1 [1]), float.Parse (a1 [2]), float.Parse (a1 [3])));
+				obj.UpdateShapeColor (new Color (float.Parse (a1 [0], CultureInfo.InvariantCulture), float.Parse (a1 [1], CultureInfo.InvariantCulture), float.Parse (a1 [2], CultureInfo.InvariantCulture), float.Parse (a1 [3], CultureInfo.InvariantCulture)));
 
 				//Load Height
 				obj.SetHeight (int.Parse (anObject [7]));
 				//Load Opacity
-				obj.UpdateOpacity (float.Parse (anObject [8]));
+				obj.UpdateOpacity (float.Parse (anObject [8], CultureInfo.InvariantCulture));
 				//Load Outline Color
 				anObject [9] = anObject [9].Replace ("RGBA(", string.Empty);
 				anObject [9] = anObject [9].Replace (")", string.Empty);
 				string[] a2 = anObject [9].Split (',');
-				obj.UpdateOutlineColor (new Color (float.Parse (a2 [0]), float.Parse (a2 [1]), float.Parse (a2 [2]), float.Parse (a2 [3])));
+				obj.UpdateOutlineColor (new Color (float.Parse (a2 [0], CultureInfo.InvariantCulture), float.Parse (a2 [1], CultureInfo.InvariantCulture), float.Parse (a2 [2], CultureInfo.InvariantCulture), float.Parse (a2 [3], CultureInfo.InvariantCulture)));
 
 				//Load Width
 				obj.SetWidth (int.Parse (anObject [10]));
@@ -561,7 +563,7 @@ public class Gameplay : MonoBehaviour {
 					anObject [17] = anObject [17].Replace ("RGBA(", string.Empty);
 					anObject [17] = anObject [17].Replace (")", string.Empty);
 					string[] a3 = anObject [17].Split (',');
-					obj.GetComponent<TextMesh> ().color = new Color (float.Parse (a3 [0]), float.Parse (a3 [1]), float.Parse (a3 [2]), float.Parse (a3 [3]));
+					obj.GetComponent<TextMesh> ().color = new Color (float.Parse (a3 [0], CultureInfo.InvariantCulture), float.Parse (a3 [1], CultureInfo.InvariantCulture), float.Parse (a3 [2], CultureInfo.InvariantCulture), float.Parse (a3 [3], CultureInfo.InvariantCulture));
 
 					//Load BoxCollider for interactive text
 					if (obj.amIInteractive) {
@@ -607,7 +609,7 @@ public class Gameplay : MonoBehaviour {
 			string[] getX = success [success.Length - 2].Split (':');
 			string[] getY = success [success.Length - 1].Split (':');
 			// The rider keeps its own z so that draw order does not change.
-			current.gameObject.transform.localPosition = new Vector3 (float.Parse (getX [0]), float.Parse (getY [0]), current.gameObject.transform.localPosition.z);
+			current.gameObject.transform.localPosition = new Vector3 (float.Parse (getX [0], CultureInfo.InvariantCulture), float.Parse (getY [0], CultureInfo.InvariantCulture), current.gameObject.transform.localPosition.z);
 		} catch (Exception e) {
 			Debug.Log (e.Message);
 			Settings.levelBytes = null;
@@ -886,8 +888,8 @@ public class Gameplay : MonoBehaviour {
 		pauseBox.SetActive (false);
 		timerBox.SetActive (false);
 		// Whole seconds come from gameTimePassed, and hundredths from the fraction of milliTime,
-		// which holds Time.time. For example, gameTimePassed 75.4 with Time.time 80.37 shows
-		// "75.37". Minutes are folded into seconds, so hours are not shown.
+		// which holds the play time of the last counted frame. For example, 75.37 shows "75.37".
+		// Minutes are folded into seconds, so hours are not shown.
 		TimeSpan t = new TimeSpan (0, 0, (int)gameTimePassed);
 		float milliseconds = milliTime - Mathf.Floor (milliTime);
 		milliseconds = Mathf.Floor (milliseconds * 1000);
@@ -899,8 +901,8 @@ public class Gameplay : MonoBehaviour {
 	void Update() {
 		// The clock runs only while the rider is not resting and the level is not won.
 		if (!current.resting && !hasWon) {
-			milliTime = 0 + Time.time;
 			gameTimePassed += Time.deltaTime;
+			milliTime = gameTimePassed;
 			TimeSpan t = new TimeSpan (0, 0, (int)gameTimePassed);
 			float milliseconds = milliTime - Mathf.Floor (milliTime);
 			milliseconds = Mathf.Floor (milliseconds * 1000);
@@ -926,8 +928,8 @@ public class Gameplay : MonoBehaviour {
 
 	void UIHandler() {
 		//Ratefield clamp between 1 and 5
-		if (ratingField.text != string.Empty) {
-			int d = int.Parse (ratingField.text);
+		int d;
+		if (ratingField.text != string.Empty && int.TryParse (ratingField.text, out d)) {
 			d = Mathf.Clamp (d, 1, 5);
 			ratingField.text = "" + d;
 		}

@@ -454,9 +454,13 @@ public class LevelBrowser : MonoBehaviour
 			form.AddField("type", Settings.searchBy);
 		}
 
+		List<Level> fetchList = Settings.levelArray;
 		WWW download = new WWW(Settings.host + "account/grablevelsnewnew.pl", form);
 		//Get the download
 		yield return download;
+		// A search made while this request waited replaced the list; the newer fetch fills it.
+		if(Settings.levelArray != fetchList)
+			yield break;
 		//what type of response did we get from the server
 
 		if(!string.IsNullOrEmpty(download.error)) {
@@ -476,7 +480,7 @@ public class LevelBrowser : MonoBehaviour
 				string[] levelStringSplit = levelString.Split(',');
 				// Rows with too few fields are logged and skipped instead of being added to the
 				// list.
-				if(levelStringSplit.Length > 7)
+				if(levelStringSplit.Length > 8)
 				{
 					// The server row order differs from the Level constructor order, so each field
 					// is picked by its index. Field 7 keeps only the text before the first space.
@@ -664,8 +668,8 @@ public class LevelBrowser : MonoBehaviour
 			inSearchMenu = false;
 			Settings.currentPage = 0;
 			searchMenu.SetActive(false);
-			// The cached list is emptied and the boxes are blanked before the new search runs, so
-			// results from the old query are never mixed with the new ones.
+			// The cached list is emptied and the boxes are blanked before the new search runs. A
+			// fetch still waiting for the old query then drops its rows, so results are not mixed.
 			Settings.levelArray = new List<Level>();
 			UpdateLevelFields();
 			// The in-progress flag is cleared so that the new fetch is not refused by a request

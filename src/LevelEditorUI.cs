@@ -8,6 +8,7 @@ using Holoville.HOTween.Plugins.Core;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 
 public class LevelEditorUI : MonoBehaviour {
 
@@ -445,15 +446,15 @@ public class LevelEditorUI : MonoBehaviour {
 				if(t.amISleeping == true){status += "10";}else if(t.amISleeping == false){status += "20";}
 				TextMesh textMesh = touchObjects[i].GetComponent<TextMesh>();
 				if(textMesh != null){
-					details[i+1] += t.transform.localPosition.x+":";
-					details[i+1] += t.transform.localPosition.y+":";
-					details[i+1] += t.transform.localPosition.z+":";
+					details[i+1] += t.transform.localPosition.x.ToString(CultureInfo.InvariantCulture)+":";
+					details[i+1] += t.transform.localPosition.y.ToString(CultureInfo.InvariantCulture)+":";
+					details[i+1] += t.transform.localPosition.z.ToString(CultureInfo.InvariantCulture)+":";
 					details[i+1] += t.myRotation+":";
 					details[i+1] += t.amIFixed+":";
 					details[i+1] += t.amIInteractive+":";
 					details[i+1] += t.myColor+":";
 					details[i+1] += t.myHeight+":";
-					details[i+1] += t.myOpacity+":";
+					details[i+1] += t.myOpacity.ToString(CultureInfo.InvariantCulture)+":";
 					details[i+1] += t.myOutlineColor+":";
 					details[i+1] += t.myWidth+":";
 					details[i+1] += t.objectType+":";
@@ -464,15 +465,15 @@ public class LevelEditorUI : MonoBehaviour {
 					details[i+1] += textMesh.text+":";
 					details[i+1] += textMesh.color+":";//18
 				}else{
-					details[i+1] += t.myParent.transform.localPosition.x+":";
-					details[i+1] += t.myParent.transform.localPosition.y+":";
-					details[i+1] += t.myParent.transform.localPosition.z+":";
+					details[i+1] += t.myParent.transform.localPosition.x.ToString(CultureInfo.InvariantCulture)+":";
+					details[i+1] += t.myParent.transform.localPosition.y.ToString(CultureInfo.InvariantCulture)+":";
+					details[i+1] += t.myParent.transform.localPosition.z.ToString(CultureInfo.InvariantCulture)+":";
 					details[i+1] += t.myRotation+":";
 					details[i+1] += t.amIFixed+":";
 					details[i+1] += t.amIInteractive+":";
 					details[i+1] += t.myColor+":";
 					details[i+1] += t.myHeight+":";
-					details[i+1] += t.myOpacity+":";
+					details[i+1] += t.myOpacity.ToString(CultureInfo.InvariantCulture)+":";
 					details[i+1] += t.myOutlineColor+":";
 					details[i+1] += t.myWidth+":";
 					details[i+1] += t.objectType+":";
@@ -483,8 +484,8 @@ public class LevelEditorUI : MonoBehaviour {
 				}
 			}
 		}
-		details[touchObjects.Length + 1] = bikeDisplay.transform.localPosition.x + ":";
-		details[touchObjects.Length + 2] = bikeDisplay.transform.localPosition.y + ":";
+		details[touchObjects.Length + 1] = bikeDisplay.transform.localPosition.x.ToString(CultureInfo.InvariantCulture) + ":";
+		details[touchObjects.Length + 2] = bikeDisplay.transform.localPosition.y.ToString(CultureInfo.InvariantCulture) + ":";
 		
 		for(int i = 0; i < details.Length; i++){
 			if(i > 0){
@@ -1176,20 +1177,20 @@ public class LevelEditorUI : MonoBehaviour {
             string[] spliterSplit = splitter[i].Split(':');
             GameObject instant = CreateGObject(int.Parse(spliterSplit[11]));
             TouchObject f = instant.GetComponent<TouchObject>();
-            f.SetPosition(float.Parse(spliterSplit[0]),float.Parse(spliterSplit[1]));
+            f.SetPosition(float.Parse(spliterSplit[0], CultureInfo.InvariantCulture),float.Parse(spliterSplit[1], CultureInfo.InvariantCulture));
             f.SetRotation(int.Parse(spliterSplit[3]));
             f.SetFixed(bool.Parse(spliterSplit[4]));
             f.SetInteractive(bool.Parse(spliterSplit[5]));
             spliterSplit[6] = spliterSplit[6].Replace("RGBA(", string.Empty);
             spliterSplit[6] = spliterSplit[6].Replace(")", string.Empty);
             string[] ar = spliterSplit[6].Split(',');
-            f.UpdateShapeColor(new Color(float.Parse(ar[0]), float.Parse(ar[1]), float.Parse(ar[2]), float.Parse(ar[3])));
+            f.UpdateShapeColor(new Color(float.Parse(ar[0], CultureInfo.InvariantCulture), float.Parse(ar[1], CultureInfo.InvariantCulture), float.Parse(ar[2], CultureInfo.InvariantCulture), float.Parse(ar[3], CultureInfo.InvariantCulture)));
             f.SetHeight(int.Parse(spliterSplit[7]));
-            f.UpdateOpacity(float.Parse(spliterSplit[8]));
+            f.UpdateOpacity(float.Parse(spliterSplit[8], CultureInfo.InvariantCulture));
             spliterSplit[9] = spliterSplit[9].Replace("RGBA(", string.Empty);
             spliterSplit[9] = spliterSplit[9].Replace(")", string.Empty);
             string[] arr = spliterSplit[9].Split(',');
-            f.UpdateOutlineColor(new Color(float.Parse(arr[0]), float.Parse(arr[1]), float.Parse(arr[2]), float.Parse(arr[3])));
+            f.UpdateOutlineColor(new Color(float.Parse(arr[0], CultureInfo.InvariantCulture), float.Parse(arr[1], CultureInfo.InvariantCulture), float.Parse(arr[2], CultureInfo.InvariantCulture), float.Parse(arr[3], CultureInfo.InvariantCulture)));
             f.SetWidth(int.Parse(spliterSplit[10]));
             f.objectType = int.Parse(spliterSplit[11]);
             f.scaleMultiplier = int.Parse(spliterSplit[13]);
@@ -1218,7 +1219,7 @@ public class LevelEditorUI : MonoBehaviour {
                 spliterSplit[17] = spliterSplit[17].Replace("RGBA(", string.Empty);
                 spliterSplit[17] = spliterSplit[17].Replace(")", string.Empty);
                 string[] textColor = spliterSplit[17].Split(',');
-                f.GetComponent<TextMesh>().color = new Color(float.Parse(textColor[0]), float.Parse(textColor[1]), float.Parse(textColor[2]), float.Parse(textColor[3]));
+                f.GetComponent<TextMesh>().color = new Color(float.Parse(textColor[0], CultureInfo.InvariantCulture), float.Parse(textColor[1], CultureInfo.InvariantCulture), float.Parse(textColor[2], CultureInfo.InvariantCulture), float.Parse(textColor[3], CultureInfo.InvariantCulture));
                 f.isText = true;
                 Destroy(f.GetComponent<BoxCollider2D>());
                 f.gameObject.AddComponent<BoxCollider2D>();
@@ -1226,7 +1227,7 @@ public class LevelEditorUI : MonoBehaviour {
         }
         string[] positioning = splitter[splitter.Length - 2].Split(':');
         string[] positioning2 = splitter[splitter.Length - 1].Split(':');
-        bikeDisplay.transform.localPosition = new Vector3(float.Parse(positioning[0]), float.Parse(positioning2[0]), bikeDisplay.transform.localPosition.z);
+        bikeDisplay.transform.localPosition = new Vector3(float.Parse(positioning[0], CultureInfo.InvariantCulture), float.Parse(positioning2[0], CultureInfo.InvariantCulture), bikeDisplay.transform.localPosition.z);
         cam.transform.localPosition = new Vector3(bikeDisplay.transform.localPosition.x, bikeDisplay.transform.localPosition.y, cam.transform.localPosition.z);
         localLevelName = mapName;
         ToggleSaveSettings();
@@ -1952,7 +1953,7 @@ public class LevelEditorUI : MonoBehaviour {
         crossHairColor = colorPicker.GetPixel(coordx, coordz);
         lastPointerCrosshairX = differenceX;
         lastPointerCrosshairY = differenceY;
-        crosshairColor.GetComponent<Image>().color = new Color32((byte)(-Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)(-Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)(-Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)255);
+        crosshairColor.GetComponent<Image>().color = new Color32((byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)255);
 
         if (selectedColor == 0)
         {
@@ -2057,10 +2058,9 @@ public class LevelEditorUI : MonoBehaviour {
         crossHairColor = colorPicker.GetPixel(coordx, coordz);
         lastPointerCrosshairX = differenceX;
         lastPointerCrosshairY = differenceY;
-        crosshairColorBack.GetComponent<Image>().color = new Color32((byte)(-Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)(-Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)(-Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)255);
+        crosshairColorBack.GetComponent<Image>().color = new Color32((byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)255);
 		
         backColourValue = crossHairColor;
-        shapeColorCoords = new Vector2(crosshairColorBack.transform.localPosition.x, crosshairColorBack.transform.localPosition.y);
         backColour.color = backColourValue;
 		
 		backgroundId = backColourValue.r + "v" + backColourValue.g + "v" + backColourValue.b;

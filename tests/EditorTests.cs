@@ -187,6 +187,7 @@ public class EditorTests : GameTest {
 
 	[Fact]
 	public void SavedFileHoldsEveryObjectAndLoadsBackTheSame() {
+		CommaDecimals();
 		Open();
 		Press("LevelEditorUI.CreateObject", "0");
 		Do("click " + Spawn);

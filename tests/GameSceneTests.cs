@@ -34,6 +34,7 @@ public class GameSceneTests : GameTest {
 
 	[Fact]
 	public void PlayBuildsTheLevelsObjectsSleepStateAndRiderAndRunsTheClock() {
+		CommaDecimals();
 		PlayIn("1", O(Shapes.Rectangle, 5, 2, 30, fix: false, sleep: true, w: 2, h: 3), O(Shapes.Boost, 10, 0),
 			"1:2:0:0:True:False:RGBA(1, 1, 1, 1):1:1:RGBA(0, 0, 0, 1):1:-1:(0, 0):64:(0, 0):-120:Hello:RGBA(0, 0, 1, 1):", "@-3:;1:");
 		GameObject rect = GameObject.Find("Rectangle");
@@ -152,6 +153,7 @@ public class GameSceneTests : GameTest {
 
 	[Fact]
 	public void FinishPadStopsTheClockAndShowsTheTime() {
+		Run(0.3f); // time spent before the level starts
 		Play(O(Shapes.FinishingPad, 8, 0));
 		Press("Gameplay.TouchRightArrow", "true");
 		Run(2);
@@ -161,6 +163,7 @@ public class GameSceneTests : GameTest {
 		Assert.Equal(time, G.time.text);
 		Assert.True(G.congratsContainer.activeSelf);
 		Assert.Equal("Your time was: " + time, G.gameTime.text);
+		Near(G.gameTimePassed, float.Parse(time, System.Globalization.CultureInfo.InvariantCulture), 0.01f);
 	}
 
 	[Theory]
@@ -317,6 +320,11 @@ public class GameSceneTests : GameTest {
 	[Fact]
 	public void GroundFlagFollowsTheGroundUnderTheRider() {
 		Play(O(Shapes.Rectangle, 0, -1, w: 4, h: 1));
+		Run(0.1f);
+		Assert.True(Rider.withinGround);
+		GameObject other = Make.Obj("Other", null, typeof(BoxCollider2D));
+		other.GetComponent<BoxCollider2D>().isTrigger = true;
+		other.transform.position = Rider.transform.position;
 		Run(0.1f);
 		Assert.True(Rider.withinGround);
 		Rider.transform.position = new Vector3(20, 0, 0);

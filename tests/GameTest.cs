@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -59,9 +60,18 @@ public abstract class GameTest : IDisposable {
 
 	protected static object Show(string path) => Commands.Resolve(path);
 
+	// A device whose locale writes one and a half as 1,5 and groups thousands with dots.
+	protected static void CommaDecimals() {
+		var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		culture.NumberFormat.NumberDecimalSeparator = ",";
+		culture.NumberFormat.NumberGroupSeparator = ".";
+		CultureInfo.CurrentCulture = culture;
+	}
+
 	protected static void Run(float seconds) => Engine.Run(seconds);
 
 	public void Dispose() {
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Engine.Reset();
 		Server?.Dispose();
 		try { Directory.Delete(Data, true); } catch (IOException) { }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using Soomla.Store;
@@ -122,6 +123,35 @@ public class OnlineTests : GameTest {
 	}
 
 	[Fact]
+	public void FeaturedScreenFillsWhenAnotherMenuFetchedFirst() {
+		StartServer();
+		Seed("bob", "Dunes");
+		Enter("Main Menu");
+		Settings.MenuCurrent = "Featured";
+		Load("Main Menu");
+		MenuScene.Build();
+		Run(0.3f);
+		FeaturedLevelManager second = Engine.AllObjects.Select(o => o.GetComponent<FeaturedLevelManager>()).Last(f => f != null);
+		Assert.Equal(("Dunes", false), (second.panelText[0].text, second.fetchingLevels.activeSelf));
+	}
+
+	[Fact]
+	public void BrowserSkipsARowWithoutItsId() {
+		using var old = new HttpListener();
+		Settings.host = "http://127.0.0.1:" + LevelServer.Server.FreePort() + "/";
+		old.Prefixes.Add(Settings.host);
+		old.Start();
+		new System.Threading.Thread(() => {
+			byte[] rows = Encoding.ASCII.GetBytes("Old,ann,D,0,1,5,UIDOld,2026-01-01 10:00:00\nNew,bob,D,0,1,2,UIDNew,2026-01-02 10:00:00,7\n");
+			try { while (true) { HttpListenerContext c = old.GetContext(); c.Response.OutputStream.Write(rows); c.Response.Close(); } } catch (Exception) { }
+		}) { IsBackground = true }.Start();
+		Enter("Main Menu");
+		Do("MenuUI.PressedBrowse", "wait 0.3");
+		Assert.Equal(new[] { "New", "" }, new[] { Box(0, 1), Box(1, 1) });
+		Assert.False(Find<LevelBrowser>().updatingLevelData);
+	}
+
+	[Fact]
 	public void BrowserSortsPagesSearchesByAuthorAndGoesOffline() {
 		StartServer();
 		for (int i = 0; i < 10; i++) Seed("ann", "A" + i);
@@ -132,7 +162,9 @@ public class OnlineTests : GameTest {
 		Do("LevelBrowser.PressedNext", "wait 0.3");
 		Assert.Equal(new[] { "A9", "Bob ride", "" }, new[] { Box(0, 1), Box(1, 1), Box(2, 1) });
 		Assert.False(Find<LevelBrowser>().nextArrow.activeSelf);
-		Do("LevelBrowser.PressedSearch", "LevelBrowser.NextSearchBy", "type LevelBrowser.searchInput BO", "LevelBrowser.SearchKeyword", "wait 0.3");
+		Do("LevelBrowser.PressedSearch", "LevelBrowser.NextSearchBy", "type LevelBrowser.searchInput BO");
+		Commands.Press("LevelBrowser.PressedRefresh"); // still waiting when the search is made
+		Do("LevelBrowser.SearchKeyword", "wait 0.3");
 		Assert.Equal(new[] { "Bob ride", "bob", "" }, new[] { Box(0, 1), Box(0, 2), Box(1, 1) });
 		Do("LevelBrowser.PressedBackToMenu", "wait 0.3", "MenuUI.PressedOptions", "Options.PressedOffline", "Options.PressedBackToMenu", "wait 0.3", "MenuUI.PressedBrowse", "wait 0.3");
 		Assert.True(Find<LevelBrowser>().offlineMode.activeSelf);
