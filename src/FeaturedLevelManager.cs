@@ -204,11 +204,13 @@ public class FeaturedLevelManager : MonoBehaviour
 									string version = levelDataSplit[6];
 									version = version.Replace("Version:", string.Empty);
 									// A saved copy whose Version differs from the server's is
-									// deleted. The next play then finds no file and downloads it
-									// again.
+									// deleted and the level is listed as featured again. The next
+									// play then finds no file and downloads it again.
 									if (version != updateLevel.version)
 									{
 										File.Delete(path);
+										loadedLevels.Remove(theLevel);
+										Settings.featuredLevels.Add(theLevel);
 									}
 								}
 							}

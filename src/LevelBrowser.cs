@@ -458,7 +458,8 @@ public class LevelBrowser : MonoBehaviour
 		WWW download = new WWW(Settings.host + "account/grablevelsnewnew.pl", form);
 		//Get the download
 		yield return download;
-		// A search made while this request waited replaced the list; the newer fetch fills it.
+		// A search or refresh made while this request waited replaced the list; the newer fetch
+		// fills it.
 		if(Settings.levelArray != fetchList)
 			yield break;
 		//what type of response did we get from the server
@@ -723,6 +724,8 @@ public class LevelBrowser : MonoBehaviour
 		Settings.GetSeamless().ClickSound();
 		updatingLevelData = false;
 		noInternet.SetActive(false);
+		// The current page is fetched again in place of the rows already held for it.
+		Settings.levelArray = Settings.levelArray.Take(Settings.currentPage * 9).ToList();
 		StartCoroutine(GrabLevelData());
 	}
 
@@ -732,10 +735,11 @@ public class LevelBrowser : MonoBehaviour
 	}
 
 	public void Start() {
-		// In offline mode the list is emptied and an open play menu is closed, so no online data
-		// is shown.
+		// In offline mode the list is emptied back to its first page and an open play menu is
+		// closed, so no online data is shown.
 		if(Settings.offlineMode) {
 			Settings.levelArray = new List<Level>();
+			Settings.currentPage = 0;
 			offlineMode.SetActive(true);
 			if(inPlayMenu) {
 				PressedExit();

@@ -136,6 +136,20 @@ public class OnlineTests : GameTest {
 	}
 
 	[Fact]
+	public void FeaturedKeepsALevelWhoseSavedCopyIsOutdated() {
+		StartServer();
+		Seed("bob", "Dunes");
+		Ask("updatelevel.pl", "user", "bob", "pass", "pw", "uid", "UIDDunes", "title", "Dunes");
+		string saved = Path.Combine(Data, "SavedLevels", "UIDDunes");
+		Directory.CreateDirectory(Path.GetDirectoryName(saved));
+		File.WriteAllText(saved, Convert.ToBase64String(Encoding.ASCII.GetBytes("Title:Dunes,Description:Seeded,Playcount:0,Playable:1,Creator:bob,Background:0,Version:0;-10:;0:")));
+		Enter("Main Menu");
+		Do("MenuUI.PressedPlay", "wait 0.3", "FeaturedLevelManager.PressedBackToMenu", "wait 0.3", "MenuUI.PressedPlay", "wait 0.3");
+		Assert.False(File.Exists(saved));
+		Assert.Equal("Dunes", Find<FeaturedLevelManager>().panelText[0].text);
+	}
+
+	[Fact]
 	public void BrowserSkipsARowWithoutItsId() {
 		using var old = new HttpListener();
 		Settings.host = "http://127.0.0.1:" + LevelServer.Server.FreePort() + "/";
@@ -159,16 +173,19 @@ public class OnlineTests : GameTest {
 		Enter("Main Menu");
 		Do("MenuUI.PressedBrowse", "wait 0.3", "LevelBrowser.PressedFilter Title", "wait 0.3", "LevelBrowser.PressedFilter Title", "wait 0.3");
 		Assert.Equal(new[] { "A0", "A8" }, new[] { Box(0, 1), Box(8, 1) });
-		Do("LevelBrowser.PressedNext", "wait 0.3");
+		Do("LevelBrowser.PressedNext", "wait 0.3", "LevelBrowser.PressedRefresh", "wait 0.3");
 		Assert.Equal(new[] { "A9", "Bob ride", "" }, new[] { Box(0, 1), Box(1, 1), Box(2, 1) });
 		Assert.False(Find<LevelBrowser>().nextArrow.activeSelf);
 		Do("LevelBrowser.PressedSearch", "LevelBrowser.NextSearchBy", "type LevelBrowser.searchInput BO");
 		Commands.Press("LevelBrowser.PressedRefresh"); // still waiting when the search is made
 		Do("LevelBrowser.SearchKeyword", "wait 0.3");
 		Assert.Equal(new[] { "Bob ride", "bob", "" }, new[] { Box(0, 1), Box(0, 2), Box(1, 1) });
-		Do("LevelBrowser.PressedBackToMenu", "wait 0.3", "MenuUI.PressedOptions", "Options.PressedOffline", "Options.PressedBackToMenu", "wait 0.3", "MenuUI.PressedBrowse", "wait 0.3");
+		string[] offline = { "LevelBrowser.PressedBackToMenu", "wait 0.3", "MenuUI.PressedOptions", "Options.PressedOffline", "Options.PressedBackToMenu", "wait 0.3", "MenuUI.PressedBrowse", "wait 0.3" };
+		Do(new[] { "LevelBrowser.PressedSearch", "LevelBrowser.ClearKeyword", "wait 0.3", "LevelBrowser.PressedNext", "wait 0.3" }.Concat(offline).ToArray());
 		Assert.True(Find<LevelBrowser>().offlineMode.activeSelf);
 		Assert.Equal("", Box(0, 1));
+		Do(offline);
+		Assert.Equal("A0", Box(0, 1));
 	}
 
 	[Fact]
