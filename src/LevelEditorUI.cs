@@ -762,27 +762,27 @@ public class LevelEditorUI : MonoBehaviour {
         if (widthInput.text == string.Empty && !widthInput.isFocused && !TouchScreenKeyboard.visible) { widthInput.text = "1"; }
         if (heightInput.text == string.Empty && !heightInput.isFocused && !TouchScreenKeyboard.visible) { heightInput.text = "1"; }
         if (rotationInput.text == string.Empty && !rotationInput.isFocused && !TouchScreenKeyboard.visible) { rotationInput.text = "0"; }
-        if (!widthInput.isFocused && !TouchScreenKeyboard.visible && selectedObj != null && int.Parse(widthInput.text) < selectedObj.GetComponent<TouchObject>().minWidth && !widthInput.isFocused && !TouchScreenKeyboard.visible)
+        if (!widthInput.isFocused && !TouchScreenKeyboard.visible && selectedObj != null && int.Parse(widthInput.text) < selectedObj.GetComponent<TouchObject>().minWidth)
         {
             widthInput.text = string.Empty + selectedObj.GetComponent<TouchObject>().minWidth;
         }
-        if (!heightInput.isFocused && !TouchScreenKeyboard.visible && selectedObj != null && int.Parse(heightInput.text) < selectedObj.GetComponent<TouchObject>().minHeight && !heightInput.isFocused && !TouchScreenKeyboard.visible)
+        if (!heightInput.isFocused && !TouchScreenKeyboard.visible && selectedObj != null && int.Parse(heightInput.text) < selectedObj.GetComponent<TouchObject>().minHeight)
         {
             heightInput.text = string.Empty + selectedObj.GetComponent<TouchObject>().minHeight;
         }
-        if (!rotationInput.isFocused && !TouchScreenKeyboard.visible && int.Parse(rotationInput.text) < 0 && !rotationInput.isFocused && !TouchScreenKeyboard.visible)
+        if (!rotationInput.isFocused && !TouchScreenKeyboard.visible && int.Parse(rotationInput.text) < 0)
         {
             rotationInput.text = string.Empty + 360;
         }
-        if (!widthInput.isFocused && !TouchScreenKeyboard.visible && selectedObj != null && int.Parse(widthInput.text) > selectedObj.GetComponent<TouchObject>().maxWidth && !widthInput.isFocused && !TouchScreenKeyboard.visible)
+        if (!widthInput.isFocused && !TouchScreenKeyboard.visible && selectedObj != null && int.Parse(widthInput.text) > selectedObj.GetComponent<TouchObject>().maxWidth)
         {
             widthInput.text = string.Empty + selectedObj.GetComponent<TouchObject>().maxWidth;
         }
-        if (!heightInput.isFocused && !TouchScreenKeyboard.visible && selectedObj != null && int.Parse(heightInput.text) > selectedObj.GetComponent<TouchObject>().maxHeight && !heightInput.isFocused && !TouchScreenKeyboard.visible)
+        if (!heightInput.isFocused && !TouchScreenKeyboard.visible && selectedObj != null && int.Parse(heightInput.text) > selectedObj.GetComponent<TouchObject>().maxHeight)
         {
             heightInput.text = string.Empty + selectedObj.GetComponent<TouchObject>().maxHeight;
         }
-        if (!rotationInput.isFocused && !TouchScreenKeyboard.visible && int.Parse(rotationInput.text) > 360 && !rotationInput.isFocused && !TouchScreenKeyboard.visible)
+        if (!rotationInput.isFocused && !TouchScreenKeyboard.visible && int.Parse(rotationInput.text) > 360)
         {
             rotationInput.text = string.Empty + 0;
         }
@@ -2134,7 +2134,7 @@ public class LevelEditorUI : MonoBehaviour {
 
     public void ClickedPlayer(GameObject player)
     {
-        if (inColorMenu || inLevelSelect || inSaveInput || inEditTitleInput || inEditDescriptionInput || inEditBackgroundInput || inPublishMenu || inEditCharactersInput || inEditTitleInput || inEditDescriptionInput || inEditBackgroundInput || inPublishMenu || inEditCharactersInput || inEditTextInput) { return; }
+        if (inColorMenu || inLevelSelect || inSaveInput || inEditTitleInput || inEditDescriptionInput || inEditBackgroundInput || inPublishMenu || inEditCharactersInput || inEditTextInput) { return; }
         currentMenu = 0;
         selectedPlayerObj = player;
         selectedObj = null;

@@ -9,7 +9,7 @@ public class WheelSound : MonoBehaviour {
 						// 3 gives 6.
 						float bonkStrength = Vector3.Dot (coll.contacts [0].normal, coll.relativeVelocity) * gameObject.GetComponent<Rigidbody2D> ().mass;
 						// Either sign counts, so only the magnitude is compared.
-						if (bonkStrength > bonkThreshold || bonkStrength < -bonkThreshold || bonkStrength > bonkThreshold || bonkStrength < -bonkThreshold) {
+						if (bonkStrength > bonkThreshold || bonkStrength < -bonkThreshold) {
 								bonk.Play ();
 						}
 				}
