@@ -28,8 +28,7 @@ public static class AdManager
         Init();
         try
         {
-            WHandlerImplDefault mHandlerImpl = new WHandlerImplDefault();
-            WPresage.AdToServe("interstitial", mHandlerImpl);
+            WPresage.AdToServe("interstitial", new WHandlerImplDefault());
         }
         catch (System.Exception)
         {
@@ -58,8 +57,7 @@ public static class AdManager
         
         try
         {
-            WHandlerImplReward mHandlerImpl = new WHandlerImplReward();
-            WPresage.AdToServe("interstitial", mHandlerImpl);
+            WPresage.AdToServe("interstitial", new WHandlerImplReward());
             return true;
         }
         catch (System.Exception)

@@ -94,7 +94,7 @@ public class BoostPlatform : MonoBehaviour {
 			flickerOn = !flickerOn;
 			if(flickerOn) {
 				baseSpriteRenderer.sprite = baseSpriteActive;
-			} else if(!flickerOn) {
+			} else {
 				baseSpriteRenderer.sprite = baseSprite;
 			}
 

@@ -72,13 +72,13 @@ public class Gameplay : MonoBehaviour {
 		}
 
 		//Rate
-		if ((!LevelEditorUI.currentLevel.online)) {
+		if (!LevelEditorUI.currentLevel.online) {
 			rateImage.color = new Color (rateImage.color.r, rateImage.color.g, rateImage.color.b, 0.42f);
 		} else {
 			rateImage.color = new Color (rateImage.color.r, rateImage.color.g, rateImage.color.b, 0.9f);
 		}
 		//Rate Featured
-		if ((!LevelEditorUI.currentLevel.online)) {
+		if (!LevelEditorUI.currentLevel.online) {
 			rateImageFeatured.color = new Color (rateImageFeatured.color.r, rateImageFeatured.color.g, rateImageFeatured.color.b, 0.42f);
 		} else {
 			rateImageFeatured.color = new Color (rateImageFeatured.color.r, rateImageFeatured.color.g, rateImageFeatured.color.b, 0.9f);
@@ -531,7 +531,7 @@ public class Gameplay : MonoBehaviour {
 				//Load UniqueID
 				obj.uniqueId = anObject [15];
 
-				string idStr = obj.uniqueId.ToString ();
+				string idStr = obj.uniqueId;
 				// A uniqueId starting with "-1" encodes a sleep state. The first two characters
 				// are dropped and the rest is split on '0'. For example, "-11042" becomes "1042",
 				// then {"1","42"}: "1" means sleeping and "2" means awake. Any other first segment

@@ -79,10 +79,10 @@ public class Head : MonoBehaviour {
 	}
 
 	private void ChangeLayer(GameObject g, LayerMask mask){
-		g.layer = (int)mask;
+		g.layer = mask;
 
 		foreach (Transform trans in g.transform) {
-			trans.gameObject.layer = (int)mask;
+			trans.gameObject.layer = mask;
 			ChangeLayer (trans.gameObject, mask);
 		}
 	}

@@ -105,8 +105,7 @@ public class Landmine : MonoBehaviour {
 						int randomRArm = Random.Range(0, 10);
 						int randomHead = Random.Range(0, 10);
 
-						VehicleSimpleControl vC = null;
-						vC = obj.GetComponent<VehicleSimpleControl>();
+						VehicleSimpleControl vC = obj.GetComponent<VehicleSimpleControl>();
 						if(vC != null) {
 							if(randomLLeg > 2) {
 								// Range(1,3) with ints gives 1 or 2 pain points.

@@ -97,8 +97,7 @@ public class LevelBrowser : MonoBehaviour
 	            // The semicolons removed by Split are put back between lines, but not after the
 	            // last one. For example, "a;b;c" splits into three lines and rejoins as "a;b;c".
 	            for (int i = 0; i < lines.Length; i++) {
-	                string s = lines[i];
-					allLines += s;
+					allLines += lines[i];
 	                if(i != lines.Length - 1){
 						allLines += ";";
 					}

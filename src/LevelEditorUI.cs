@@ -502,8 +502,7 @@ public class LevelEditorUI : MonoBehaviour {
 		
         string test = string.Empty;
 		for(int i = 0; i < details.Length; i++){
-			string current = details[i];
-			test += current;
+			test += details[i];
 			if(i != details.Length - 1){
 				test += ";";
 			}
@@ -627,7 +626,7 @@ public class LevelEditorUI : MonoBehaviour {
                     if (inColorMenu || inLevelSelect || inSaveInput || inEditTitleInput || inEditDescriptionInput || inEditBackgroundInput || inPublishMenu || inEditCharactersInput || inEditTextInput) { return; }
                     if (Input.touchCount > 0)
                     {
-                        Vector3 pos = (Vector3)Input.GetTouch(0).position;
+                        Vector3 pos = Input.GetTouch(0).position;
                         if (!InEditorBoundaries(pos.x, pos.y))
                         {
                             return;
@@ -1195,7 +1194,7 @@ public class LevelEditorUI : MonoBehaviour {
             f.objectType = int.Parse(spliterSplit[11]);
             f.scaleMultiplier = int.Parse(spliterSplit[13]);
             f.uniqueId = spliterSplit[15];
-            string mysID = f.uniqueId.ToString();
+            string mysID = f.uniqueId;
             if (mysID.StartsWith("-1"))
             {
                 mysID = mysID.Remove(0, 2);
@@ -1238,7 +1237,7 @@ public class LevelEditorUI : MonoBehaviour {
     {
         if (inEditTextInput) { return; }
         Settings.GetSeamless().ClickSound();
-        GameObject instant = CreateGObject((int)Shapes.Text);
+        CreateGObject((int)Shapes.Text);
     }
 
 
@@ -1354,7 +1353,7 @@ public class LevelEditorUI : MonoBehaviour {
         {
             if (Input.touchCount == 1)
             {
-                Vector3 pos = (Vector3)Input.GetTouch(0).position;
+                Vector3 pos = Input.GetTouch(0).position;
                 if (!InEditorBoundaries(pos.x, pos.y))
                 {
                     return;
@@ -1523,7 +1522,6 @@ public class LevelEditorUI : MonoBehaviour {
 					
 					float newSize = cam.orthographicSize*0.67f;
 					if(newSize > camSizeMax*0.85f*0.67f){newSize = camSizeMax*0.85f*0.67f;}
-					float offsetSize = newSize - backgroundImage.transform.localScale.x;
 					backgroundImage.transform.localScale = new Vector3(newSize, newSize, 1);
                 }
             }
@@ -1560,17 +1558,15 @@ public class LevelEditorUI : MonoBehaviour {
 					
 					float newSize = cam.orthographicSize*0.67f;
 					if(newSize > camSizeMax*0.85f*0.67f){newSize = camSizeMax*0.85f*0.67f;}
-					float offsetSize = newSize - backgroundImage.transform.localScale.x;
 					backgroundImage.transform.localScale = new Vector3(newSize, newSize, 1);
                 }
             }
         }
-        float minScale = 0.5f;
         float maxScale = 0.5f;
         if (Input.touchCount == 2)
         {
-            Vector3 posA = (Vector3)Input.GetTouch(0).position;
-            Vector3 posB = (Vector3)Input.GetTouch(1).position;
+            Vector3 posA = Input.GetTouch(0).position;
+            Vector3 posB = Input.GetTouch(1).position;
             if (!InEditorBoundaries(posA.x, posA.y))
             {
                 return;
@@ -1650,7 +1646,6 @@ public class LevelEditorUI : MonoBehaviour {
 				
 				float newSize = cam.orthographicSize*0.67f;
 				if(newSize > camSizeMax*0.85f*0.67f){newSize = camSizeMax*0.85f*0.67f;}
-				float offsetSize = newSize - backgroundImage.transform.localScale.x;
 				backgroundImage.transform.localScale = new Vector3(newSize, newSize, 1);
                 releasedAfterPinchZoom = false;
             }
@@ -1953,7 +1948,7 @@ public class LevelEditorUI : MonoBehaviour {
         crossHairColor = colorPicker.GetPixel(coordx, coordz);
         lastPointerCrosshairX = differenceX;
         lastPointerCrosshairY = differenceY;
-        crosshairColor.GetComponent<Image>().color = new Color32((byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)255);
+        crosshairColor.GetComponent<Image>().color = new Color32((byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), 255);
 
         if (selectedColor == 0)
         {
@@ -2058,7 +2053,7 @@ public class LevelEditorUI : MonoBehaviour {
         crossHairColor = colorPicker.GetPixel(coordx, coordz);
         lastPointerCrosshairX = differenceX;
         lastPointerCrosshairY = differenceY;
-        crosshairColorBack.GetComponent<Image>().color = new Color32((byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)255);
+        crosshairColorBack.GetComponent<Image>().color = new Color32((byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), 255);
 		
         backColourValue = crossHairColor;
         backColour.color = backColourValue;
@@ -2069,9 +2064,8 @@ public class LevelEditorUI : MonoBehaviour {
     public void ClickedObject(GameObject selected)
     {
         if (inColorMenu || inLevelSelect || inSaveInput || inEditTitleInput || inEditDescriptionInput || inEditBackgroundInput || inPublishMenu || inEditCharactersInput || inEditTextInput) { return; }
-        GameObject t = selected;
         currentMenu = 0;
-        TouchObject s = t.GetComponent<TouchObject>();
+        TouchObject s = selected.GetComponent<TouchObject>();
             if (s.usesColor)
             {
                 shapeColor = new Color(shapeColor.r, shapeColor.g, shapeColor.b, 255f);
@@ -2186,7 +2180,7 @@ public class LevelEditorUI : MonoBehaviour {
     {
         if (inColorMenu || inLevelSelect || inSaveInput || inEditTitleInput || inEditDescriptionInput || inEditBackgroundInput || inEditCharactersInput || inPublishMenu || inEditTextInput) { return; }
         Settings.GetSeamless().ClickSound();
-        GameObject instant = CreateGObject(objType);
+        CreateGObject(objType);
     }
     public void PressedEditText()
     {

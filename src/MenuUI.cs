@@ -88,10 +88,10 @@ public class MenuUI : MonoBehaviour
         }
         if (PlayerPrefs.HasKey("Offline")) {
             // Bools are stored as ints: 1 means true and anything else means false.
-            Settings.offlineMode = (PlayerPrefs.GetInt("Offline") == 1) ? true : false;
+            Settings.offlineMode = PlayerPrefs.GetInt("Offline") == 1;
         }
         if (PlayerPrefs.HasKey("Blood")) {
-            Settings.blood = (PlayerPrefs.GetInt("Blood") == 1) ? true : false;
+            Settings.blood = PlayerPrefs.GetInt("Blood") == 1;
         }
         AudioListener.volume = Settings.volume;
 
@@ -134,7 +134,6 @@ public class MenuUI : MonoBehaviour
                 Settings.clearedTemp = true;
                 DirectoryInfo dir = new DirectoryInfo(Application.persistentDataPath + "/TempLevels/");
                 FileInfo[] info = dir.GetFiles("*.*");
-                List<FileInfo> infos = new List<FileInfo>();
                 for (int i = 0; i < info.Length; i++) {
                     // Dot-prefixed files are kept, so hidden system files in the folder are left
                     // alone.

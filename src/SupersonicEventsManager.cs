@@ -59,7 +59,6 @@ public class SupersonicEventsManager : MonoBehaviour {
     /// </summary>
     void VideoAvailabilityChangedEvent(bool available)
     {
-        bool isVideoAvailable = available;
     }
 
     void VideoStartEvent()

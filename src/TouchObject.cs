@@ -104,10 +104,10 @@ public class TouchObject : MonoBehaviour {
 		if (!isText) {
 			// The x and y passed here are quaternion components, not Euler angles; only the z
 			// rotation is meant to change.
-			shape.gameObject.transform.localRotation = Quaternion.Euler(shape.gameObject.transform.localRotation.x,shape.gameObject.transform.localRotation.y,(float)rotation);
-			shapeOutline.gameObject.transform.localRotation = Quaternion.Euler(shape.gameObject.transform.localRotation.x,shape.gameObject.transform.localRotation.y,(float)rotation);
+			shape.gameObject.transform.localRotation = Quaternion.Euler(shape.gameObject.transform.localRotation.x,shape.gameObject.transform.localRotation.y,rotation);
+			shapeOutline.gameObject.transform.localRotation = Quaternion.Euler(shape.gameObject.transform.localRotation.x,shape.gameObject.transform.localRotation.y,rotation);
 		} else {
-			gameObject.transform.localRotation = Quaternion.Euler(gameObject.transform.localRotation.x,gameObject.transform.localRotation.y,(float)rotation);
+			gameObject.transform.localRotation = Quaternion.Euler(gameObject.transform.localRotation.x,gameObject.transform.localRotation.y,rotation);
 		}
 	}
 	
