@@ -73,10 +73,9 @@ public class FeaturedLevelManager : MonoBehaviour
 		{
 			// Saved files are Base64 of ASCII text. The header is the first ';' part, written as
 			// comma-separated "Key:value" fields.
-			byte[] Compressed = Convert.FromBase64String(File.ReadAllText(fInf.FullName));
-			byte[] Decompressed = Compressed;
-			string DecompressedText = Encoding.ASCII.GetString(Decompressed);
-			string[] lines = DecompressedText.Split(';');
+			byte[] levelBytes = Convert.FromBase64String(File.ReadAllText(fInf.FullName));
+			string levelText = Encoding.ASCII.GetString(levelBytes);
+			string[] lines = levelText.Split(';');
 
 			string levelData = lines[0];
 			string[] levelDataSplit = levelData.Split(',');
@@ -192,10 +191,9 @@ public class FeaturedLevelManager : MonoBehaviour
 							// delete inside SavedLevels.
 							if (IsInsideFolder(Application.persistentDataPath + "/SavedLevels/", path) && File.Exists(path))
 							{
-								byte[] Compressed = Convert.FromBase64String(File.ReadAllText(path));
-								byte[] Decompressed = Compressed;
-								string DecompressedText = Encoding.ASCII.GetString(Decompressed);
-								string[] lines = DecompressedText.Split(';');
+								byte[] levelBytes = Convert.FromBase64String(File.ReadAllText(path));
+								string levelText = Encoding.ASCII.GetString(levelBytes);
+								string[] lines = levelText.Split(';');
 
 								string levelData = lines[0];
 								string[] levelDataSplit = levelData.Split(',');
@@ -258,10 +256,9 @@ public class FeaturedLevelManager : MonoBehaviour
 		foreach(FileInfo fInf in info2)
 		{
 			// Local levels are read as plain ASCII, not Base64.
-			byte[] Compressed = File.ReadAllBytes(fInf.FullName);
-			byte[] Decompressed = Compressed;
-			string DecompressedText = Encoding.ASCII.GetString(Decompressed);
-			string[] lines = DecompressedText.Split(';');
+			byte[] levelBytes = File.ReadAllBytes(fInf.FullName);
+			string levelText = Encoding.ASCII.GetString(levelBytes);
+			string[] lines = levelText.Split(';');
 			
 			string levelData = lines[0];
 			string[] levelDataSplit = levelData.Split(',');
@@ -443,10 +440,9 @@ public class FeaturedLevelManager : MonoBehaviour
 				{
 					downloadingLevelData.SetActive(false);
 					string byteString = download.text;
-					byte[] Compressed = Convert.FromBase64String(byteString);
-					byte[] Decompressed = Compressed;
-					string DecompressedText = Encoding.ASCII.GetString(Decompressed);
-					string[] lines = DecompressedText.Split(';');
+					byte[] levelBytes = Convert.FromBase64String(byteString);
+					string levelText = Encoding.ASCII.GetString(levelBytes);
+					string[] lines = levelText.Split(';');
 					// The background is taken from the downloaded header because new featured
 					// entries carry "0". The rest of the header is rewritten from the menu's data,
 					// including Version, so the check in GrabOnline matches on the next fetch.

@@ -428,7 +428,7 @@ public class Gameplay : MonoBehaviour {
 
         try {
 
-			byte[] readText = null;
+			byte[] readBytes = null;
 			// Settings.levelBytes caches the level, so a restart (which reloads the "Game" scene)
 			// replays it without reading the file again. Every exit path sets it back to null.
 			if (Settings.levelBytes == null || Settings.levelBytes.Length == 0) {
@@ -436,7 +436,7 @@ public class Gameplay : MonoBehaviour {
 				string levelLocation = string.Empty;
 				if (LevelEditorUI.playIsTest) {
 					levelLocation = Application.persistentDataPath + "/LocalLevels/" + LevelEditorUI.localLevelName;
-					readText = File.ReadAllBytes (levelLocation);
+					readBytes = File.ReadAllBytes (levelLocation);
 				} else {
 					// Featured levels skip LocalLevels at first and look in SavedLevels, then
 					// TempLevels. Files in LocalLevels are raw bytes, while files in SavedLevels
@@ -444,53 +444,52 @@ public class Gameplay : MonoBehaviour {
 					if (!LevelEditorUI.currentLevel.featured) {
 						if (File.Exists (Application.persistentDataPath + "/LocalLevels/" + LevelEditorUI.localLevelName)) {
 							levelLocation = Application.persistentDataPath + "/LocalLevels/" + LevelEditorUI.localLevelName;
-							readText = File.ReadAllBytes (levelLocation);
+							readBytes = File.ReadAllBytes (levelLocation);
 						} else if (File.Exists (Application.persistentDataPath + "/SavedLevels/" + LevelEditorUI.localLevelName)) {
 							levelLocation = Application.persistentDataPath + "/SavedLevels/" + LevelEditorUI.localLevelName;
-							readText = Convert.FromBase64String (File.ReadAllText (levelLocation));
+							readBytes = Convert.FromBase64String (File.ReadAllText (levelLocation));
 						} else if (File.Exists (Application.persistentDataPath + "/TempLevels/" + LevelEditorUI.localLevelName)) {
 							levelLocation = Application.persistentDataPath + "/TempLevels/" + LevelEditorUI.localLevelName;
-							readText = Convert.FromBase64String (File.ReadAllText (levelLocation));
+							readBytes = Convert.FromBase64String (File.ReadAllText (levelLocation));
 						} else {
 							levelLocation = Application.persistentDataPath + "/LocalLevels/" + LevelEditorUI.localLevelName;
-							readText = File.ReadAllBytes (levelLocation);
+							readBytes = File.ReadAllBytes (levelLocation);
 						}
 					} else {
 						if (File.Exists (Application.persistentDataPath + "/SavedLevels/" + LevelEditorUI.localLevelName)) {
 							levelLocation = Application.persistentDataPath + "/SavedLevels/" + LevelEditorUI.localLevelName;
-							readText = Convert.FromBase64String (File.ReadAllText (levelLocation));
+							readBytes = Convert.FromBase64String (File.ReadAllText (levelLocation));
 						} else if (File.Exists (Application.persistentDataPath + "/TempLevels/" + LevelEditorUI.localLevelName)) {
 							levelLocation = Application.persistentDataPath + "/TempLevels/" + LevelEditorUI.localLevelName;
-							readText = Convert.FromBase64String (File.ReadAllText (levelLocation));
+							readBytes = Convert.FromBase64String (File.ReadAllText (levelLocation));
 						} else {
 							levelLocation = Application.persistentDataPath + "/LocalLevels/" + LevelEditorUI.localLevelName;
-							readText = File.ReadAllBytes (levelLocation);
+							readBytes = File.ReadAllBytes (levelLocation);
 						}
 					}
 				}
 				// An empty file counts as a missing level.
-				if (readText.Length == 0) {
+				if (readBytes.Length == 0) {
 					Debug.Log ("Missing Level");
 					Settings.levelBytes = null;
 					ExitToMenu ();
 					return;
 				}
-				Settings.levelBytes = readText;
+				Settings.levelBytes = readBytes;
 			} else {
-				readText = Settings.levelBytes;
+				readBytes = Settings.levelBytes;
 			}
 
-			byte[] datata = readText;
-			string strings = Encoding.ASCII.GetString (datata);
-			string[] success = strings.Split (';');
+			string levelText = Encoding.ASCII.GetString (readBytes);
+			string[] lines = levelText.Split (';');
 
 			//Background ID
-			LevelEditorUI.currentLevel.backgroundId = success [0].Split (',') [5].Split (':') [1];
+			LevelEditorUI.currentLevel.backgroundId = lines [0].Split (',') [5].Split (':') [1];
 			UpdateBackground ();
 			// Record 0 is the header and the last two records hold the rider's X and Y, so only
 			// records 1 to Length-3 are objects. With 6 records, objects are records 1 to 3.
-			for (int a = 1; a < success.Length - 2; a++) {
-				string[] anObject = success [a].Split (':');
+			for (int a = 1; a < lines.Length - 2; a++) {
+				string[] anObject = lines [a].Split (':');
 
 				// CreateGObject returns the child that holds the TouchObject (index 1 of the
 				// prefab root), or the text root itself. An unlisted type returns null, which
@@ -606,8 +605,8 @@ public class Gameplay : MonoBehaviour {
 			}
 
 			//Character Place Position
-			string[] getX = success [success.Length - 2].Split (':');
-			string[] getY = success [success.Length - 1].Split (':');
+			string[] getX = lines [lines.Length - 2].Split (':');
+			string[] getY = lines [lines.Length - 1].Split (':');
 			// The rider keeps its own z so that draw order does not change.
 			current.gameObject.transform.localPosition = new Vector3 (float.Parse (getX [0], CultureInfo.InvariantCulture), float.Parse (getY [0], CultureInfo.InvariantCulture), current.gameObject.transform.localPosition.z);
 		} catch (Exception e) {

@@ -78,11 +78,10 @@ public class LevelBrowser : MonoBehaviour
 				downloadingText.text = "Downloading Level Data...";
 				string byteString = download.text;
 
-				byte[] Compressed = Convert.FromBase64String(byteString);
-				byte[] Decompressed = Compressed;
-				string DecompressedText = System.Text.Encoding.ASCII.GetString(Decompressed);
+				byte[] levelBytes = Convert.FromBase64String(byteString);
+				string levelText = System.Text.Encoding.ASCII.GetString(levelBytes);
 
-				string[] lines = DecompressedText.Split(';');
+				string[] lines = levelText.Split(';');
 
 				string[] infoSplit = lines[0].Split(',');
 				// The sixth comma field of the header holds "Background:<id>". Only the part after

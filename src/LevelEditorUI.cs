@@ -282,15 +282,13 @@ public class LevelEditorUI : MonoBehaviour {
         for (int i = 0; i < Mathf.Clamp(total, 0, 6); i++)
         {
             levelBoxesManager[i].SetActive(true);
-            string tittle = string.Empty;
-            byte[] barrays1 = File.ReadAllBytes(newInfo[i + extra].FullName);
-            byte[] barrays = barrays1;
-            string textLel = System.Text.Encoding.ASCII.GetString(barrays);
-            string[] splitter = textLel.Split(';');
-            string checkStatus = splitter[0];
-            string[] checkSplitter = checkStatus.Split(',');
-            tittle = checkSplitter[0].Split(':')[1];
-            levelBoxesManager[i].transform.FindChild("Text").GetComponent<Text>().text = tittle;
+            byte[] levelBytes = File.ReadAllBytes(newInfo[i + extra].FullName);
+            string levelText = System.Text.Encoding.ASCII.GetString(levelBytes);
+            string[] lines = levelText.Split(';');
+            string levelData = lines[0];
+            string[] levelDataSplit = levelData.Split(',');
+            string title = levelDataSplit[0].Split(':')[1];
+            levelBoxesManager[i].transform.FindChild("Text").GetComponent<Text>().text = title;
         }
         if (total > 6)
         {
@@ -430,14 +428,14 @@ public class LevelEditorUI : MonoBehaviour {
 		string path = Application.persistentDataPath + "/LocalLevels/" + localLevelName;	
 		string[] details = new string[touchObjects.Length + 3];
 		
-		int plC = playCount;
-		if(forOnline){plC = 0;}
-        string CrName = "You";
+		int levelPlayCount = playCount;
+		if(forOnline){levelPlayCount = 0;}
+        string creator = "You";
         if (forOnline)
         {
-            CrName = "Null";
+            creator = "Null";
         }
-		details[0] = "Title:" + levelTitle + ",Description:" + description + ",Playcount:"+plC+",Playable:"+playableCharacter+",Creator:"+CrName+",Background:"+backgroundId;
+		details[0] = "Title:" + levelTitle + ",Description:" + description + ",Playcount:"+levelPlayCount+",Playable:"+playableCharacter+",Creator:"+creator+",Background:"+backgroundId;
 		
 		for(int i = 0; i < touchObjects.Length; i++){
 			TouchObject t = touchObjects[i].GetComponent<TouchObject>();
@@ -500,16 +498,16 @@ public class LevelEditorUI : MonoBehaviour {
 			}
 		}
 		
-        string test = string.Empty;
+        string levelText = string.Empty;
 		for(int i = 0; i < details.Length; i++){
-			test += details[i];
+			levelText += details[i];
 			if(i != details.Length - 1){
-				test += ";";
+				levelText += ";";
 			}
 		}
-		byte[] barrays = System.Text.Encoding.ASCII.GetBytes(test);
-		File.WriteAllBytes(path, barrays);
-        return barrays;
+		byte[] levelBytes = System.Text.Encoding.ASCII.GetBytes(levelText);
+		File.WriteAllBytes(path, levelBytes);
+        return levelBytes;
     }
 
     void Update()
@@ -1159,21 +1157,20 @@ public class LevelEditorUI : MonoBehaviour {
         touchObjects = new GameObject[0];
         string path = Application.persistentDataPath + "/LocalLevels/" + mapName;
         localLevelName = mapName;
-        byte[] barrays1 = File.ReadAllBytes(path);
-        byte[] barrays = barrays1;
-        string textLel = System.Text.Encoding.ASCII.GetString(barrays);
-        string[] splitter = textLel.Split(';');
-        string checkStatus = splitter[0];
-        string[] checkSplitter = checkStatus.Split(',');
-        levelTitle = checkSplitter[0].Split(':')[1];
-        description = checkSplitter[1].Split(':')[1];
-        playCount = int.Parse(checkSplitter[2].Split(':')[1]);
-        playableCharacter = int.Parse(checkSplitter[3].Split(':')[1]);
-        backgroundId = checkSplitter[5].Split(':')[1];
+        byte[] levelBytes = File.ReadAllBytes(path);
+        string levelText = System.Text.Encoding.ASCII.GetString(levelBytes);
+        string[] lines = levelText.Split(';');
+        string levelData = lines[0];
+        string[] levelDataSplit = levelData.Split(',');
+        levelTitle = levelDataSplit[0].Split(':')[1];
+        description = levelDataSplit[1].Split(':')[1];
+        playCount = int.Parse(levelDataSplit[2].Split(':')[1]);
+        playableCharacter = int.Parse(levelDataSplit[3].Split(':')[1]);
+        backgroundId = levelDataSplit[5].Split(':')[1];
 
-		for (int i = 1; i < splitter.Length - 2; i++)
+		for (int i = 1; i < lines.Length - 2; i++)
         {
-            string[] spliterSplit = splitter[i].Split(':');
+            string[] spliterSplit = lines[i].Split(':');
             GameObject instant = CreateGObject(int.Parse(spliterSplit[11]));
             TouchObject f = instant.GetComponent<TouchObject>();
             f.SetPosition(float.Parse(spliterSplit[0], CultureInfo.InvariantCulture),float.Parse(spliterSplit[1], CultureInfo.InvariantCulture));
@@ -1224,8 +1221,8 @@ public class LevelEditorUI : MonoBehaviour {
                 f.gameObject.AddComponent<BoxCollider2D>();
             }
         }
-        string[] positioning = splitter[splitter.Length - 2].Split(':');
-        string[] positioning2 = splitter[splitter.Length - 1].Split(':');
+        string[] positioning = lines[lines.Length - 2].Split(':');
+        string[] positioning2 = lines[lines.Length - 1].Split(':');
         bikeDisplay.transform.localPosition = new Vector3(float.Parse(positioning[0], CultureInfo.InvariantCulture), float.Parse(positioning2[0], CultureInfo.InvariantCulture), bikeDisplay.transform.localPosition.z);
         cam.transform.localPosition = new Vector3(bikeDisplay.transform.localPosition.x, bikeDisplay.transform.localPosition.y, cam.transform.localPosition.z);
         localLevelName = mapName;
