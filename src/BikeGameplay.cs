@@ -156,17 +156,17 @@ public class BikeGameplay : MonoBehaviour {
 			rideClip.wrapMode = WrapMode.Loop;
 				
 			// Adjust Ride Volume based on Anim Speed
-			float source = animSpeed * rideSoundMulti;
+			float rideVolume = animSpeed * rideSoundMulti;
 
 			// Volume must be non-negative, so reverse playback still makes sound; e.g. animSpeed
 			// -0.4 with multiplier 1 gives volume 0.4.
-			if (source < 0) {
-				source = -source;
+			if (rideVolume < 0) {
+				rideVolume = -rideVolume;
 			}
 
 			guyAnimation [rideClip.name].speed = animSpeed;
 			guyAnimation.Play (rideClip.name);
-			rideSource.volume = source;
+			rideSource.volume = rideVolume;
 
 		} else {
 			if( guyAnimation != null){

@@ -175,9 +175,9 @@ public class FeaturedLevelManager : MonoBehaviour
 						// Server fields in order: 0 title, 1 creator, 2 description, 3 rating, 4
 						// playable, 5 play count, 6 local name, 7, 8 version, 9. A new entry needs
 						// at least 10 fields.
-						Level coolLevel = new Level(levelStringSplit[6], levelStringSplit[0], string.Empty, int.Parse(levelStringSplit[5]), levelStringSplit[2], int.Parse(levelStringSplit[4]), levelStringSplit[1], "0", true, levelStringSplit[3], levelStringSplit[7].Split(' ')[0], true, levelStringSplit[9]);
-						coolLevel.SetVersion(levelStringSplit[8]);
-						Settings.featuredLevels.Add(coolLevel);
+						Level newLevel = new Level(levelStringSplit[6], levelStringSplit[0], string.Empty, int.Parse(levelStringSplit[5]), levelStringSplit[2], int.Parse(levelStringSplit[4]), levelStringSplit[1], "0", true, levelStringSplit[3], levelStringSplit[7].Split(' ')[0], true, levelStringSplit[9]);
+						newLevel.SetVersion(levelStringSplit[8]);
+						Settings.featuredLevels.Add(newLevel);
 					}
 					else
 					{
@@ -238,22 +238,22 @@ public class FeaturedLevelManager : MonoBehaviour
 			loadedLevels.Add(level);
 		}
 
-		DirectoryInfo dir2 = new DirectoryInfo(Application.persistentDataPath + "/LocalLevels/");
-		FileInfo[] info2 = dir2.GetFiles("*.*");
+		DirectoryInfo localDir = new DirectoryInfo(Application.persistentDataPath + "/LocalLevels/");
+		FileInfo[] localInfo = localDir.GetFiles("*.*");
 		
-		List<FileInfo> fileInfoList2 = new List<FileInfo>();
+		List<FileInfo> localFileInfoList = new List<FileInfo>();
 		
-		for (int i = 0; i < info2.Length; i++)
+		for (int i = 0; i < localInfo.Length; i++)
 		{
-			if (!info2[i].Name.StartsWith(".")) //ignores hidden files.
+			if (!localInfo[i].Name.StartsWith(".")) //ignores hidden files.
 			{
-				fileInfoList2.Add(info2[i]);
+				localFileInfoList.Add(localInfo[i]);
 			}
 		}
 		
-		info2 = fileInfoList2.ToArray();
+		localInfo = localFileInfoList.ToArray();
 		
-		foreach(FileInfo fInf in info2)
+		foreach(FileInfo fInf in localInfo)
 		{
 			// Local levels are read as plain ASCII, not Base64.
 			byte[] levelBytes = File.ReadAllBytes(fInf.FullName);

@@ -508,8 +508,8 @@ public class Gameplay : MonoBehaviour {
 				//Load Shape Color
 				anObject [6] = anObject [6].Replace ("RGBA(", string.Empty);
 				anObject [6] = anObject [6].Replace (")", string.Empty);
-				string[] a1 = anObject [6].Split (',');
-				obj.UpdateShapeColor (new Color (float.Parse (a1 [0], CultureInfo.InvariantCulture), float.Parse (a1 [1], CultureInfo.InvariantCulture), float.Parse (a1 [2], CultureInfo.InvariantCulture), float.Parse (a1 [3], CultureInfo.InvariantCulture)));
+				string[] shapeColorParts = anObject [6].Split (',');
+				obj.UpdateShapeColor (new Color (float.Parse (shapeColorParts [0], CultureInfo.InvariantCulture), float.Parse (shapeColorParts [1], CultureInfo.InvariantCulture), float.Parse (shapeColorParts [2], CultureInfo.InvariantCulture), float.Parse (shapeColorParts [3], CultureInfo.InvariantCulture)));
 
 				//Load Height
 				obj.SetHeight (int.Parse (anObject [7]));
@@ -518,8 +518,8 @@ public class Gameplay : MonoBehaviour {
 				//Load Outline Color
 				anObject [9] = anObject [9].Replace ("RGBA(", string.Empty);
 				anObject [9] = anObject [9].Replace (")", string.Empty);
-				string[] a2 = anObject [9].Split (',');
-				obj.UpdateOutlineColor (new Color (float.Parse (a2 [0], CultureInfo.InvariantCulture), float.Parse (a2 [1], CultureInfo.InvariantCulture), float.Parse (a2 [2], CultureInfo.InvariantCulture), float.Parse (a2 [3], CultureInfo.InvariantCulture)));
+				string[] outlineColorParts = anObject [9].Split (',');
+				obj.UpdateOutlineColor (new Color (float.Parse (outlineColorParts [0], CultureInfo.InvariantCulture), float.Parse (outlineColorParts [1], CultureInfo.InvariantCulture), float.Parse (outlineColorParts [2], CultureInfo.InvariantCulture), float.Parse (outlineColorParts [3], CultureInfo.InvariantCulture)));
 
 				//Load Width
 				obj.SetWidth (int.Parse (anObject [10]));
@@ -538,11 +538,11 @@ public class Gameplay : MonoBehaviour {
 				if (idStr.StartsWith ("-1")) {
 					//Sleep
 					idStr = idStr.Remove (0, 2);	//remove negs
-					string[] sleepStrat = idStr.Split ('0');
-					if (sleepStrat.Length >= 1) {
-						if (sleepStrat [0] == "2") {
+					string[] sleepParts = idStr.Split ('0');
+					if (sleepParts.Length >= 1) {
+						if (sleepParts [0] == "2") {
 							obj.SetSleeping (false);
-						} else if (sleepStrat [0] == "1") {
+						} else if (sleepParts [0] == "1") {
 							obj.SetSleeping (true);
 							// The Sleeping component goes on the root object so that the whole
 							// prefab is covered, not just the child that holds the TouchObject.
@@ -561,8 +561,8 @@ public class Gameplay : MonoBehaviour {
 					//Load Text Color
 					anObject [17] = anObject [17].Replace ("RGBA(", string.Empty);
 					anObject [17] = anObject [17].Replace (")", string.Empty);
-					string[] a3 = anObject [17].Split (',');
-					obj.GetComponent<TextMesh> ().color = new Color (float.Parse (a3 [0], CultureInfo.InvariantCulture), float.Parse (a3 [1], CultureInfo.InvariantCulture), float.Parse (a3 [2], CultureInfo.InvariantCulture), float.Parse (a3 [3], CultureInfo.InvariantCulture));
+					string[] textColor = anObject [17].Split (',');
+					obj.GetComponent<TextMesh> ().color = new Color (float.Parse (textColor [0], CultureInfo.InvariantCulture), float.Parse (textColor [1], CultureInfo.InvariantCulture), float.Parse (textColor [2], CultureInfo.InvariantCulture), float.Parse (textColor [3], CultureInfo.InvariantCulture));
 
 					//Load BoxCollider for interactive text
 					if (obj.amIInteractive) {
@@ -627,9 +627,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Text";
 			n.SetActive (true);
 			n.transform.position = new Vector3 (-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetComponent<TouchObject> ();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetComponent<TouchObject> ();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.gameObject;
 		}
 		//RECTANGLE
@@ -639,9 +639,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Rectangle";
             n.SetActive(true);
             n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-            TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-            rect.StartUp(false);
-			rect.objectType = objType;
+            TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+            touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
         }
 		//CIRCLE
@@ -651,9 +651,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Circle";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//TRIANGLE
@@ -663,9 +663,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Triangle";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//BEAM
@@ -675,9 +675,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Beam";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//LOG
@@ -686,9 +686,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Log";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//RAIL
@@ -697,9 +697,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Rail";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//ARROW GUN
@@ -708,9 +708,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Arrow Gun";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//HARPOON GUN
@@ -719,9 +719,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Harpoon Gun";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//LANDMINE
@@ -730,9 +730,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Landmine";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//SPIKES
@@ -741,9 +741,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Spikes";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//WRECKING BALL
@@ -752,9 +752,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Wrecking Ball";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//BOOST PAD
@@ -763,9 +763,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Boost";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//FAN
@@ -774,9 +774,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Fan";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//BOOST RAILS
@@ -785,9 +785,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Boost Platform";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//BUILDING A
@@ -796,9 +796,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Building A";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//BUILDING B
@@ -807,9 +807,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Building B";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//GLASS
@@ -818,9 +818,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Glass";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//SOCCER BALL
@@ -829,9 +829,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Soccer Ball";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//TRASH CAN
@@ -840,9 +840,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Trash Can";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		//FINISHING PAD
@@ -851,9 +851,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Finishing Pad";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		else if (objType == 23) {
@@ -861,9 +861,9 @@ public class Gameplay : MonoBehaviour {
 			n.name = "Bottle";
 			n.SetActive(true);
 			n.transform.position = new Vector3(-2.35f, 0.3f, n.transform.position.z);
-			TouchObject rect = n.transform.GetChild(1).GetComponent<TouchObject>();
-			rect.StartUp(false);
-			rect.objectType = objType;
+			TouchObject touchObject = n.transform.GetChild(1).GetComponent<TouchObject>();
+			touchObject.StartUp(false);
+			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
 		
@@ -927,10 +927,10 @@ public class Gameplay : MonoBehaviour {
 
 	void UIHandler() {
 		//Ratefield clamp between 1 and 5
-		int d;
-		if (ratingField.text != string.Empty && int.TryParse (ratingField.text, out d)) {
-			d = Mathf.Clamp (d, 1, 5);
-			ratingField.text = "" + d;
+		int rating;
+		if (ratingField.text != string.Empty && int.TryParse (ratingField.text, out rating)) {
+			rating = Mathf.Clamp (rating, 1, 5);
+			ratingField.text = "" + rating;
 		}
 		// While paused, the touch button tints are left as they were.
 		if (inPause) {

@@ -594,44 +594,44 @@ public class LevelBrowser : MonoBehaviour
 	/// gives 3.5, so index 6.
 	/// </summary>
 	public Sprite GetStar(string ratingString) {
-		float myNumber;
+		float rating;
 		// The invariant culture is used so that "3.5" parses the same way whatever the device
 		// locale.
-		if(!float.TryParse(ratingString, NumberStyles.Float, CultureInfo.InvariantCulture, out myNumber)) {
+		if(!float.TryParse(ratingString, NumberStyles.Float, CultureInfo.InvariantCulture, out rating)) {
 			return ratingStars[0];
 		}
-		myNumber *= 2.0f;
-		myNumber = Mathf.Round(myNumber);
-		myNumber /= 2.0f;
+		rating *= 2.0f;
+		rating = Mathf.Round(rating);
+		rating /= 2.0f;
 
-		if(myNumber == 0.5f) {
+		if(rating == 0.5f) {
 			return ratingStars[0];
 		}
-		if(myNumber == 1f) {
+		if(rating == 1f) {
 			return ratingStars[1];
 		}
-		if(myNumber == 1.5f) {
+		if(rating == 1.5f) {
 			return ratingStars[2];
 		}
-		if(myNumber == 2f) {
+		if(rating == 2f) {
 			return ratingStars[3];
 		}
-		if(myNumber == 2.5f) {
+		if(rating == 2.5f) {
 			return ratingStars[4];
 		}
-		if(myNumber == 3f) {
+		if(rating == 3f) {
 			return ratingStars[5];
 		}
-		if(myNumber == 3.5f) {
+		if(rating == 3.5f) {
 			return ratingStars[6];
 		}
-		if(myNumber == 4f) {
+		if(rating == 4f) {
 			return ratingStars[7];
 		}
-		if(myNumber == 4.5f) {
+		if(rating == 4.5f) {
 			return ratingStars[8];
 		}
-		if(myNumber == 5f) {
+		if(rating == 5f) {
 			return ratingStars[9];
 		}
 		// Any value outside 0.5 to 5, including 0, falls back to the first sprite.

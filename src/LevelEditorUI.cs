@@ -183,11 +183,11 @@ public class LevelEditorUI : MonoBehaviour {
 
     public void AddTouchObject(GameObject obj)
     {
-        GameObject[] tem = touchObjects;
+        GameObject[] oldObjects = touchObjects;
         touchObjects = new GameObject[touchObjects.Length + 1];
-        for (int i = 0; i < tem.Length; i++)
+        for (int i = 0; i < oldObjects.Length; i++)
         {
-            touchObjects[i] = tem[i];
+            touchObjects[i] = oldObjects[i];
         }
         touchObjects[touchObjects.Length - 1] = obj;
     }
@@ -243,15 +243,15 @@ public class LevelEditorUI : MonoBehaviour {
         {
             if (touchObjects[i] != null) { count++; }
         }
-        GameObject[] tem = touchObjects;
+        GameObject[] oldObjects = touchObjects;
         touchObjects = new GameObject[count];
-        int count2 = 0;
-        for (int i = 0; i < tem.Length; i++)
+        int next = 0;
+        for (int i = 0; i < oldObjects.Length; i++)
         {
-            if (tem[i] != null)
+            if (oldObjects[i] != null)
             {
-                touchObjects[count2] = tem[i];
-                count2++;
+                touchObjects[next] = oldObjects[i];
+                next++;
             }
         }
     }
@@ -558,20 +558,20 @@ public class LevelEditorUI : MonoBehaviour {
 					{
 						heightInput.enabled = false;
 						heightInput.GetComponent<Image>().color = new Color32(52, 52, 52, 255);
-						int tem = 0;
+						int size = 0;
 						if (!widthInput.isFocused && !TouchScreenKeyboard.visible)
 						{
-							tem = int.Parse(widthInput.text);
+							size = int.Parse(widthInput.text);
 						}
-						if (tem != 0) { selectedObj.GetComponent<TouchObject>().SetWidth(tem); }
-						if (tem != 0) { selectedObj.GetComponent<TouchObject>().SetHeight(tem); }
+						if (size != 0) { selectedObj.GetComponent<TouchObject>().SetWidth(size); }
+						if (size != 0) { selectedObj.GetComponent<TouchObject>().SetHeight(size); }
 						if (!heightInput.isFocused && !TouchScreenKeyboard.visible)
 						{
-							heightInput.text = string.Empty + tem;
+							heightInput.text = string.Empty + size;
 						}
 						if (!widthInput.isFocused && !TouchScreenKeyboard.visible)
 						{
-							widthInput.text = string.Empty + tem;
+							widthInput.text = string.Empty + size;
 						}
 					}
 					if (!rotationInput.isFocused && !TouchScreenKeyboard.visible)
@@ -1170,60 +1170,60 @@ public class LevelEditorUI : MonoBehaviour {
 
 		for (int i = 1; i < lines.Length - 2; i++)
         {
-            string[] spliterSplit = lines[i].Split(':');
-            GameObject instant = CreateGObject(int.Parse(spliterSplit[11]));
-            TouchObject f = instant.GetComponent<TouchObject>();
-            f.SetPosition(float.Parse(spliterSplit[0], CultureInfo.InvariantCulture),float.Parse(spliterSplit[1], CultureInfo.InvariantCulture));
-            f.SetRotation(int.Parse(spliterSplit[3]));
-            f.SetFixed(bool.Parse(spliterSplit[4]));
-            f.SetInteractive(bool.Parse(spliterSplit[5]));
-            spliterSplit[6] = spliterSplit[6].Replace("RGBA(", string.Empty);
-            spliterSplit[6] = spliterSplit[6].Replace(")", string.Empty);
-            string[] ar = spliterSplit[6].Split(',');
-            f.UpdateShapeColor(new Color(float.Parse(ar[0], CultureInfo.InvariantCulture), float.Parse(ar[1], CultureInfo.InvariantCulture), float.Parse(ar[2], CultureInfo.InvariantCulture), float.Parse(ar[3], CultureInfo.InvariantCulture)));
-            f.SetHeight(int.Parse(spliterSplit[7]));
-            f.UpdateOpacity(float.Parse(spliterSplit[8], CultureInfo.InvariantCulture));
-            spliterSplit[9] = spliterSplit[9].Replace("RGBA(", string.Empty);
-            spliterSplit[9] = spliterSplit[9].Replace(")", string.Empty);
-            string[] arr = spliterSplit[9].Split(',');
-            f.UpdateOutlineColor(new Color(float.Parse(arr[0], CultureInfo.InvariantCulture), float.Parse(arr[1], CultureInfo.InvariantCulture), float.Parse(arr[2], CultureInfo.InvariantCulture), float.Parse(arr[3], CultureInfo.InvariantCulture)));
-            f.SetWidth(int.Parse(spliterSplit[10]));
-            f.objectType = int.Parse(spliterSplit[11]);
-            f.scaleMultiplier = int.Parse(spliterSplit[13]);
-            f.uniqueId = spliterSplit[15];
-            string mysID = f.uniqueId;
-            if (mysID.StartsWith("-1"))
+            string[] anObject = lines[i].Split(':');
+            GameObject placeObj = CreateGObject(int.Parse(anObject[11]));
+            TouchObject obj = placeObj.GetComponent<TouchObject>();
+            obj.SetPosition(float.Parse(anObject[0], CultureInfo.InvariantCulture),float.Parse(anObject[1], CultureInfo.InvariantCulture));
+            obj.SetRotation(int.Parse(anObject[3]));
+            obj.SetFixed(bool.Parse(anObject[4]));
+            obj.SetInteractive(bool.Parse(anObject[5]));
+            anObject[6] = anObject[6].Replace("RGBA(", string.Empty);
+            anObject[6] = anObject[6].Replace(")", string.Empty);
+            string[] shapeColorParts = anObject[6].Split(',');
+            obj.UpdateShapeColor(new Color(float.Parse(shapeColorParts[0], CultureInfo.InvariantCulture), float.Parse(shapeColorParts[1], CultureInfo.InvariantCulture), float.Parse(shapeColorParts[2], CultureInfo.InvariantCulture), float.Parse(shapeColorParts[3], CultureInfo.InvariantCulture)));
+            obj.SetHeight(int.Parse(anObject[7]));
+            obj.UpdateOpacity(float.Parse(anObject[8], CultureInfo.InvariantCulture));
+            anObject[9] = anObject[9].Replace("RGBA(", string.Empty);
+            anObject[9] = anObject[9].Replace(")", string.Empty);
+            string[] outlineColorParts = anObject[9].Split(',');
+            obj.UpdateOutlineColor(new Color(float.Parse(outlineColorParts[0], CultureInfo.InvariantCulture), float.Parse(outlineColorParts[1], CultureInfo.InvariantCulture), float.Parse(outlineColorParts[2], CultureInfo.InvariantCulture), float.Parse(outlineColorParts[3], CultureInfo.InvariantCulture)));
+            obj.SetWidth(int.Parse(anObject[10]));
+            obj.objectType = int.Parse(anObject[11]);
+            obj.scaleMultiplier = int.Parse(anObject[13]);
+            obj.uniqueId = anObject[15];
+            string idStr = obj.uniqueId;
+            if (idStr.StartsWith("-1"))
             {
-                mysID = mysID.Remove(0, 2);
-                string[] mySids = mysID.Split('0');
-                if (mySids.Length >= 1)
+                idStr = idStr.Remove(0, 2);
+                string[] sleepParts = idStr.Split('0');
+                if (sleepParts.Length >= 1)
                 {
-                    if (mySids[0] == "2")
+                    if (sleepParts[0] == "2")
                     {
-                        f.SetSleeping(false);
+                        obj.SetSleeping(false);
                     }
-                    else if (mySids[0] == "1")
+                    else if (sleepParts[0] == "1")
                     {
-                        f.SetSleeping(true);
+                        obj.SetSleeping(true);
                     }
                 }
             }
-            instant.layer = LayerMask.NameToLayer("Ground");
-            if (f.objectType == (int)Shapes.Text)
+            placeObj.layer = LayerMask.NameToLayer("Ground");
+            if (obj.objectType == (int)Shapes.Text)
             {
-                f.GetComponent<TextMesh>().text = spliterSplit[16];
-                spliterSplit[17] = spliterSplit[17].Replace("RGBA(", string.Empty);
-                spliterSplit[17] = spliterSplit[17].Replace(")", string.Empty);
-                string[] textColor = spliterSplit[17].Split(',');
-                f.GetComponent<TextMesh>().color = new Color(float.Parse(textColor[0], CultureInfo.InvariantCulture), float.Parse(textColor[1], CultureInfo.InvariantCulture), float.Parse(textColor[2], CultureInfo.InvariantCulture), float.Parse(textColor[3], CultureInfo.InvariantCulture));
-                f.isText = true;
-                Destroy(f.GetComponent<BoxCollider2D>());
-                f.gameObject.AddComponent<BoxCollider2D>();
+                obj.GetComponent<TextMesh>().text = anObject[16];
+                anObject[17] = anObject[17].Replace("RGBA(", string.Empty);
+                anObject[17] = anObject[17].Replace(")", string.Empty);
+                string[] textColor = anObject[17].Split(',');
+                obj.GetComponent<TextMesh>().color = new Color(float.Parse(textColor[0], CultureInfo.InvariantCulture), float.Parse(textColor[1], CultureInfo.InvariantCulture), float.Parse(textColor[2], CultureInfo.InvariantCulture), float.Parse(textColor[3], CultureInfo.InvariantCulture));
+                obj.isText = true;
+                Destroy(obj.GetComponent<BoxCollider2D>());
+                obj.gameObject.AddComponent<BoxCollider2D>();
             }
         }
-        string[] positioning = lines[lines.Length - 2].Split(':');
-        string[] positioning2 = lines[lines.Length - 1].Split(':');
-        bikeDisplay.transform.localPosition = new Vector3(float.Parse(positioning[0], CultureInfo.InvariantCulture), float.Parse(positioning2[0], CultureInfo.InvariantCulture), bikeDisplay.transform.localPosition.z);
+        string[] getX = lines[lines.Length - 2].Split(':');
+        string[] getY = lines[lines.Length - 1].Split(':');
+        bikeDisplay.transform.localPosition = new Vector3(float.Parse(getX[0], CultureInfo.InvariantCulture), float.Parse(getY[0], CultureInfo.InvariantCulture), bikeDisplay.transform.localPosition.z);
         cam.transform.localPosition = new Vector3(bikeDisplay.transform.localPosition.x, bikeDisplay.transform.localPosition.y, cam.transform.localPosition.z);
         localLevelName = mapName;
         ToggleSaveSettings();
@@ -1311,13 +1311,13 @@ public class LevelEditorUI : MonoBehaviour {
             }
             if (Input.GetMouseButton(0))
             {
-                Vector3 v3S = Camera.main.transform.InverseTransformPoint(0f, 0f, 0f);
-                Vector3 newPos = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, v3S.z - 0.5f));
+                Vector3 originInCamera = Camera.main.transform.InverseTransformPoint(0f, 0f, 0f);
+                Vector3 newPos = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, originInCamera.z - 0.5f));
 
                 Vector3 differences = newPos - screenPos;
                 if (differences == Vector3.zero || screenPos == Vector3.zero)
                 {
-                    screenPos = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, v3S.z - 0.5f));
+                    screenPos = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, originInCamera.z - 0.5f));
                 }
                 else
                 {
@@ -1338,7 +1338,7 @@ public class LevelEditorUI : MonoBehaviour {
                         cam.transform.localPosition -= new Vector3((differences.x * moveSpeed) * camScaleMultiplier, (differences.y * moveSpeed) * camScaleMultiplier, 0f);
 						UpdateSpawn();
                     }
-                    screenPos = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, v3S.z - 0.5f));
+                    screenPos = Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, originInCamera.z - 0.5f));
                 }
             }
             else
@@ -1356,13 +1356,13 @@ public class LevelEditorUI : MonoBehaviour {
                     return;
                 }
                 Touch touchZero = Input.GetTouch(0);
-                Vector3 v3S = Camera.main.transform.InverseTransformPoint(0f, 0f, 0f);
-                Vector3 newPos = Camera.main.ScreenToWorldPoint(new Vector3(touchZero.position.x, touchZero.position.y, v3S.z - 0.5f));
+                Vector3 originInCamera = Camera.main.transform.InverseTransformPoint(0f, 0f, 0f);
+                Vector3 newPos = Camera.main.ScreenToWorldPoint(new Vector3(touchZero.position.x, touchZero.position.y, originInCamera.z - 0.5f));
 
                 Vector3 differences = newPos - screenPos;
                 if (differences == Vector3.zero || screenPos == Vector3.zero)
                 {
-                    screenPos = Camera.main.ScreenToWorldPoint(new Vector3(touchZero.position.x, touchZero.position.y, v3S.z - 0.5f));
+                    screenPos = Camera.main.ScreenToWorldPoint(new Vector3(touchZero.position.x, touchZero.position.y, originInCamera.z - 0.5f));
                 }
                 else
                 {
@@ -1383,7 +1383,7 @@ public class LevelEditorUI : MonoBehaviour {
                         cam.transform.localPosition -= new Vector3((differences.x * moveSpeed) * camScaleMultiplier, (differences.y * moveSpeed) * camScaleMultiplier, 0f);
 						UpdateSpawn();
                     }
-                    screenPos = Camera.main.ScreenToWorldPoint(new Vector3(touchZero.position.x, touchZero.position.y, v3S.z - 0.5f));
+                    screenPos = Camera.main.ScreenToWorldPoint(new Vector3(touchZero.position.x, touchZero.position.y, originInCamera.z - 0.5f));
                 }
             }
             else if (Input.touchCount == 0)
@@ -1419,14 +1419,14 @@ public class LevelEditorUI : MonoBehaviour {
 	}
 
 	public void OpenMiscTab(int idx){
-		float yupImagesOpen = 0f;
+		float tabHeight = 0f;
 		for(int i = 0; i < openMiscTabs.Length; i++){
 			if(i != idx){
 				if(openMiscTabs[i]){
-					yupImagesOpen = miscImages[i].gameObject.transform.childCount * 49f;
+					tabHeight = miscImages[i].gameObject.transform.childCount * 49f;
 					for(int o =0;o<miscImages.Length;o++){
 						if(o > i){
-							miscImages[o].gameObject.transform.localPosition += new Vector3(0,yupImagesOpen,0);
+							miscImages[o].gameObject.transform.localPosition += new Vector3(0,tabHeight,0);
 						}
 					}
 				}
@@ -1443,35 +1443,35 @@ public class LevelEditorUI : MonoBehaviour {
 		}
 		
 		openMiscTabs[idx] = !openMiscTabs[idx];
-		bool toggy = openMiscTabs[idx];
-		if(toggy){
+		bool isOpen = openMiscTabs[idx];
+		if(isOpen){
 			miscImages[idx].sprite = minusMisc[idx];
 		}
-		if(!toggy){
+		if(!isOpen){
 			miscImages[idx].sprite = plusMisc[idx];
 		}	
-		if(toggy){
+		if(isOpen){
 			for(int i = 0; i < miscImages[idx].gameObject.transform.childCount; i++){
 				miscImages[idx].gameObject.transform.GetChild(i).gameObject.SetActive(true);
 			}
 		}
-		if(!toggy){
+		if(!isOpen){
 			for(int i = 0; i < miscImages[idx].gameObject.transform.childCount; i++){
 				miscImages[idx].gameObject.transform.GetChild(i).gameObject.SetActive(false);
 			}
 		}	
-		yupImagesOpen = miscImages[idx].gameObject.transform.childCount * 49f;
-		if(toggy){
+		tabHeight = miscImages[idx].gameObject.transform.childCount * 49f;
+		if(isOpen){
 			for(int i =0;i<miscImages.Length;i++){
 				if(i > idx){
-					miscImages[i].gameObject.transform.localPosition -= new Vector3(0,yupImagesOpen,0);
+					miscImages[i].gameObject.transform.localPosition -= new Vector3(0,tabHeight,0);
 				}
 			}
 		}
-		if(!toggy){
+		if(!isOpen){
 			for(int i =0;i<miscImages.Length;i++){
 				if(i > idx){
-					miscImages[i].gameObject.transform.localPosition += new Vector3(0,yupImagesOpen,0);
+					miscImages[i].gameObject.transform.localPosition += new Vector3(0,tabHeight,0);
 				}
 			}
 		}	
@@ -1600,10 +1600,10 @@ public class LevelEditorUI : MonoBehaviour {
                 bottomTouchPrev = touchZeroPrevPos;
             }
 
-            float angleDeltaX = topTouch.position.y - topTouchPrev.y;
-            float angleDeltaY = bottomTouch.position.y - bottomTouchPrev.y;
+            float topTouchDeltaY = topTouch.position.y - topTouchPrev.y;
+            float bottomTouchDeltaY = bottomTouch.position.y - bottomTouchPrev.y;
 
-            int rotationAlso = (int)(angleDeltaX - angleDeltaY);
+            int rotationDelta = (int)(topTouchDeltaY - bottomTouchDeltaY);
 
             if (selectedObj != null || selectedPlayerObj != null)
             {
@@ -1623,7 +1623,7 @@ public class LevelEditorUI : MonoBehaviour {
                 {
                     if (!rotationInput.isFocused && !TouchScreenKeyboard.visible)
                     {
-                        rotationInput.text = string.Empty + (int.Parse(rotationInput.text) - (rotationAlso));
+                        rotationInput.text = string.Empty + (int.Parse(rotationInput.text) - (rotationDelta));
                     }
                 }
             }
@@ -1830,23 +1830,23 @@ public class LevelEditorUI : MonoBehaviour {
     {
         if (inColorMenu || inLevelSelect || inSaveInput || inEditTitleInput || inEditDescriptionInput || inEditBackgroundInput || inPublishMenu || inEditCharactersInput || inEditTextInput) { return; }
         PointerEventData cur = (PointerEventData)data;
-        float differenceX = cur.position.x;
+        float pointerX = cur.position.x;
         if (lastPointerSliderX == 0f)
         {
-            lastPointerSliderX = differenceX;
+            lastPointerSliderX = pointerX;
         }
         float offsetX = 0f;
         bool direction = false;
 
-        if (differenceX > lastPointerSliderX)
+        if (pointerX > lastPointerSliderX)
         {
             direction = false;
-            offsetX = differenceX - lastPointerSliderX;
+            offsetX = pointerX - lastPointerSliderX;
         }
-        if (differenceX < lastPointerSliderX)
+        if (pointerX < lastPointerSliderX)
         {
             direction = true;
-            offsetX = lastPointerSliderX - differenceX;
+            offsetX = lastPointerSliderX - pointerX;
         }
 
         if (direction == true && offsetX != 0f)
@@ -1857,34 +1857,34 @@ public class LevelEditorUI : MonoBehaviour {
         {
             sliderButton.transform.localPosition = new Vector3(sliderButton.transform.localPosition.x + offsetX, sliderButton.transform.localPosition.y, sliderButton.transform.localPosition.z);
         }
-        lastPointerSliderX = differenceX;
+        lastPointerSliderX = pointerX;
     }
 
     public void dragCrosshair(BaseEventData data)
     {
         PointerEventData cur = (PointerEventData)data;
-        float differenceX = cur.position.x;
-        float differenceY = cur.position.y;
+        float pointerX = cur.position.x;
+        float pointerY = cur.position.y;
         if (lastPointerCrosshairX == 0f)
         {
-            lastPointerCrosshairX = differenceX;
+            lastPointerCrosshairX = pointerX;
         }
         if (lastPointerCrosshairY == 0f)
         {
-            lastPointerCrosshairY = differenceY;
+            lastPointerCrosshairY = pointerY;
         }
         float offsetX = 0f;
         bool direction = false;
 
-        if (differenceX > lastPointerCrosshairX)
+        if (pointerX > lastPointerCrosshairX)
         {
             direction = false;
-            offsetX = differenceX - lastPointerCrosshairX;
+            offsetX = pointerX - lastPointerCrosshairX;
         }
-        if (differenceX < lastPointerCrosshairX)
+        if (pointerX < lastPointerCrosshairX)
         {
             direction = true;
-            offsetX = lastPointerCrosshairX - differenceX;
+            offsetX = lastPointerCrosshairX - pointerX;
         }
 
         if (direction == true && offsetX != 0f)
@@ -1900,15 +1900,15 @@ public class LevelEditorUI : MonoBehaviour {
         float offsetY = 0f;
         bool direction2 = false;
 
-        if (differenceY > lastPointerCrosshairY)
+        if (pointerY > lastPointerCrosshairY)
         {
             direction2 = true;
-            offsetY = differenceY - lastPointerCrosshairY;
+            offsetY = pointerY - lastPointerCrosshairY;
         }
-        if (differenceY < lastPointerCrosshairY)
+        if (pointerY < lastPointerCrosshairY)
         {
             direction2 = false;
-            offsetY = lastPointerCrosshairY - differenceY;
+            offsetY = lastPointerCrosshairY - pointerY;
         }
 
         if (direction2 == true && offsetY != 0f)
@@ -1940,11 +1940,11 @@ public class LevelEditorUI : MonoBehaviour {
 
         Vector2 coords = new Vector2((crosshairColor.transform.localPosition.x / 2) + 128, (crosshairColor.transform.localPosition.y / 2) + 128);
         int coordx = System.Convert.ToInt32(coords.x);
-        int coordz = System.Convert.ToInt32(coords.y);
+        int coordy = System.Convert.ToInt32(coords.y);
 
-        crossHairColor = colorPicker.GetPixel(coordx, coordz);
-        lastPointerCrosshairX = differenceX;
-        lastPointerCrosshairY = differenceY;
+        crossHairColor = colorPicker.GetPixel(coordx, coordy);
+        lastPointerCrosshairX = pointerX;
+        lastPointerCrosshairY = pointerY;
         crosshairColor.GetComponent<Image>().color = new Color32((byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColor.transform.localPosition.y + 256f, 1f, 255f)), 255);
 
         if (selectedColor == 0)
@@ -1968,28 +1968,28 @@ public class LevelEditorUI : MonoBehaviour {
 	public void dragCrosshairBack(BaseEventData data)
     {
         PointerEventData cur = (PointerEventData)data;
-        float differenceX = cur.position.x;
-        float differenceY = cur.position.y;
+        float pointerX = cur.position.x;
+        float pointerY = cur.position.y;
         if (lastPointerCrosshairX == 0f)
         {
-            lastPointerCrosshairX = differenceX;
+            lastPointerCrosshairX = pointerX;
         }
         if (lastPointerCrosshairY == 0f)
         {
-            lastPointerCrosshairY = differenceY;
+            lastPointerCrosshairY = pointerY;
         }
         float offsetX = 0f;
         bool direction = false;
 
-        if (differenceX > lastPointerCrosshairX)
+        if (pointerX > lastPointerCrosshairX)
         {
             direction = false;
-            offsetX = differenceX - lastPointerCrosshairX;
+            offsetX = pointerX - lastPointerCrosshairX;
         }
-        if (differenceX < lastPointerCrosshairX)
+        if (pointerX < lastPointerCrosshairX)
         {
             direction = true;
-            offsetX = lastPointerCrosshairX - differenceX;
+            offsetX = lastPointerCrosshairX - pointerX;
         }
 
         if (direction == true && offsetX != 0f)
@@ -2005,15 +2005,15 @@ public class LevelEditorUI : MonoBehaviour {
         float offsetY = 0f;
         bool direction2 = false;
 
-        if (differenceY > lastPointerCrosshairY)
+        if (pointerY > lastPointerCrosshairY)
         {
             direction2 = true;
-            offsetY = differenceY - lastPointerCrosshairY;
+            offsetY = pointerY - lastPointerCrosshairY;
         }
-        if (differenceY < lastPointerCrosshairY)
+        if (pointerY < lastPointerCrosshairY)
         {
             direction2 = false;
-            offsetY = lastPointerCrosshairY - differenceY;
+            offsetY = lastPointerCrosshairY - pointerY;
         }
 
         if (direction2 == true && offsetY != 0f)
@@ -2045,11 +2045,11 @@ public class LevelEditorUI : MonoBehaviour {
 
         Vector2 coords = new Vector2((crosshairColorBack.transform.localPosition.x / 2) + 128, (crosshairColorBack.transform.localPosition.y / 2) + 128);
         int coordx = System.Convert.ToInt32(coords.x);
-        int coordz = System.Convert.ToInt32(coords.y);
+        int coordy = System.Convert.ToInt32(coords.y);
 
-        crossHairColor = colorPicker.GetPixel(coordx, coordz);
-        lastPointerCrosshairX = differenceX;
-        lastPointerCrosshairY = differenceY;
+        crossHairColor = colorPicker.GetPixel(coordx, coordy);
+        lastPointerCrosshairX = pointerX;
+        lastPointerCrosshairY = pointerY;
         crosshairColorBack.GetComponent<Image>().color = new Color32((byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), (byte)(256f - Mathf.Clamp(crosshairColorBack.transform.localPosition.y + 256f, 1f, 255f)), 255);
 		
         backColourValue = crossHairColor;
@@ -2168,9 +2168,9 @@ public class LevelEditorUI : MonoBehaviour {
             sleepingCheckBox.transform.GetChild(0).gameObject.SetActive(false);
             sleepingCheckBox.transform.GetChild(1).gameObject.SetActive(true);
         }
-        float sliderStuff = opacitySliderMax - opacitySliderMin;
-        float newOutlinePos = ((shapeOpacity) * sliderStuff) + opacitySliderMin;
-        sliderButton.transform.localPosition = new Vector3(newOutlinePos, sliderButton.transform.localPosition.y, sliderButton.transform.localPosition.z);
+        float sliderRange = opacitySliderMax - opacitySliderMin;
+        float sliderX = ((shapeOpacity) * sliderRange) + opacitySliderMin;
+        sliderButton.transform.localPosition = new Vector3(sliderX, sliderButton.transform.localPosition.y, sliderButton.transform.localPosition.z);
     }
 
     public void CreateObject(int objType)

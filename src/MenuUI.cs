@@ -45,8 +45,8 @@ public class MenuUI : MonoBehaviour
     
     //for moving logo up and down
     private bool scaleUp = true;
-    private bool scaleUp2 = true;
-    private bool scaleUp3 = true;
+    private bool upgradeScaleUp = true;
+    private bool rateScaleUp = true;
     private bool rotateLeft = true;
 
     //rate stuff
@@ -96,20 +96,20 @@ public class MenuUI : MonoBehaviour
         AudioListener.volume = Settings.volume;
 
         //check sub directories
-        DirectoryInfo dirInfo = new DirectoryInfo(Application.persistentDataPath + "/LocalLevels");
-        if (!dirInfo.Exists) {
+        DirectoryInfo localLevelsDir = new DirectoryInfo(Application.persistentDataPath + "/LocalLevels");
+        if (!localLevelsDir.Exists) {
             Debug.Log("Creating subdirectory");
-            dirInfo.Create();
+            localLevelsDir.Create();
         }
-        DirectoryInfo dirInfo2 = new DirectoryInfo(Application.persistentDataPath + "/TempLevels");
-        if (!dirInfo2.Exists) {
+        DirectoryInfo tempLevelsDir = new DirectoryInfo(Application.persistentDataPath + "/TempLevels");
+        if (!tempLevelsDir.Exists) {
             Debug.Log("Creating subdirectory");
-            dirInfo2.Create();
+            tempLevelsDir.Create();
         }
-        DirectoryInfo dirInfo3 = new DirectoryInfo(Application.persistentDataPath + "/SavedLevels");
-        if (!dirInfo3.Exists) {
+        DirectoryInfo savedLevelsDir = new DirectoryInfo(Application.persistentDataPath + "/SavedLevels");
+        if (!savedLevelsDir.Exists) {
             Debug.Log("Creating subdirectory");
-            dirInfo3.Create();
+            savedLevelsDir.Create();
         }
         Settings.displayedInternetWarning = false;
 
@@ -325,12 +325,12 @@ public class MenuUI : MonoBehaviour
     //make upgrade scale stuff wiggle
     private void ScaleUpgrade() {
         if (upgradeButton.transform.localScale.x > 1f + scaleAmount) {
-            scaleUp2 = false;
+            upgradeScaleUp = false;
         }
         else if (upgradeButton.transform.localScale.x < 1f - scaleAmount) {
-            scaleUp2 = true;
+            upgradeScaleUp = true;
         }
-        if (scaleUp2) {
+        if (upgradeScaleUp) {
             upgradeButton.transform.localScale += new Vector3(scaleSpeed, scaleSpeed, 0f);
         }
         else {
@@ -340,12 +340,12 @@ public class MenuUI : MonoBehaviour
 
     private void ScaleRate() {
         if (rateButton.transform.localScale.x > 1f + scaleAmount) {
-            scaleUp3 = false;
+            rateScaleUp = false;
         }
         else if (rateButton.transform.localScale.x < 1f - scaleAmount) {
-            scaleUp3 = true;
+            rateScaleUp = true;
         }
-        if (scaleUp3) {
+        if (rateScaleUp) {
             rateButton.transform.localScale += new Vector3(scaleSpeed, scaleSpeed, 0f);
         }
         else {

@@ -68,9 +68,9 @@ public static class Settings {
 	/// </summary>
 	public static Seamless GetSeamless() {
 		if (seamless == null) {
-			GameObject SeamlessObj = new GameObject("Seamless");
-			seamless = SeamlessObj.AddComponent<Seamless>();
-			GameObject.DontDestroyOnLoad(SeamlessObj);
+			GameObject seamlessObject = new GameObject("Seamless");
+			seamless = seamlessObject.AddComponent<Seamless>();
+			GameObject.DontDestroyOnLoad(seamlessObject);
 		}
 
 		return seamless;
