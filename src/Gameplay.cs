@@ -554,7 +554,7 @@ public class Gameplay : MonoBehaviour {
 
 				//Set Layer to ground
 				placeObj.layer = LayerMask.NameToLayer ("Ground");
-				if (obj.objectType == -1) {
+				if (obj.objectType == (int)Shapes.Text) {
 					//TEXT
 					//Load Text
 					obj.GetComponent<TextMesh> ().text = anObject [16];
@@ -580,7 +580,7 @@ public class Gameplay : MonoBehaviour {
 						}
 					}
 				} else {
-					if (obj.objectType == 19) {
+					if (obj.objectType == (int)Shapes.SoccerBall) {
 						//Not static and NOT text
 						if (!obj.amIFixed) {
 							// The soccer ball is light and floaty: it has 0.2 mass and 0.3
@@ -622,7 +622,7 @@ public class Gameplay : MonoBehaviour {
     /// </summary>
     public GameObject CreateGObject(int objType){
 		//TEXT OBJECT
-		if (objType == -1) {
+		if (objType == (int)Shapes.Text) {
 			GameObject n = (GameObject)Instantiate (textPrefab);
 			n.name = "Text";
 			n.SetActive (true);
@@ -633,7 +633,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.gameObject;
 		}
 		//RECTANGLE
-		else if (objType == 0)
+		else if (objType == (int)Shapes.Rectangle)
         {
             GameObject n = (GameObject) Instantiate(objPrefabs[objType]);
 			n.name = "Rectangle";
@@ -645,7 +645,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
         }
 		//CIRCLE
-		else if (objType == 1)
+		else if (objType == (int)Shapes.Circle)
 		{
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Circle";
@@ -657,7 +657,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//TRIANGLE
-		else if (objType == 2)
+		else if (objType == (int)Shapes.Triangle)
 		{
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Triangle";
@@ -669,7 +669,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//BEAM
-		else if (objType == 3)
+		else if (objType == (int)Shapes.Beam)
 		{
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Beam";
@@ -681,7 +681,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//LOG
-		else if (objType == 4) {
+		else if (objType == (int)Shapes.Log) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Log";
 			n.SetActive(true);
@@ -692,7 +692,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//RAIL
-		else if (objType == 5) {
+		else if (objType == (int)Shapes.Rail) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Rail";
 			n.SetActive(true);
@@ -703,7 +703,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//ARROW GUN
-		else if (objType == 6) {
+		else if (objType == (int)Shapes.ArrowGun) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Arrow Gun";
 			n.SetActive(true);
@@ -714,7 +714,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//HARPOON GUN
-		else if (objType == 7) {
+		else if (objType == (int)Shapes.HarpoonGun) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Harpoon Gun";
 			n.SetActive(true);
@@ -725,7 +725,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//LANDMINE
-		else if (objType == 8) {
+		else if (objType == (int)Shapes.Landmine) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Landmine";
 			n.SetActive(true);
@@ -736,7 +736,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//SPIKES
-		else if (objType == 9) {
+		else if (objType == (int)Shapes.Spikes) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Spikes";
 			n.SetActive(true);
@@ -747,7 +747,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//WRECKING BALL
-		else if (objType == 10) {
+		else if (objType == (int)Shapes.WreckingBall) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Wrecking Ball";
 			n.SetActive(true);
@@ -758,7 +758,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//BOOST PAD
-		else if (objType == 11) {
+		else if (objType == (int)Shapes.Boost) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Boost";
 			n.SetActive(true);
@@ -769,7 +769,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//FAN
-		else if (objType == 12) {
+		else if (objType == (int)Shapes.Fan) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Fan";
 			n.SetActive(true);
@@ -780,7 +780,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//BOOST RAILS
-		else if (objType == 13) {
+		else if (objType == (int)Shapes.BoostPlatform) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Boost Platform";
 			n.SetActive(true);
@@ -791,7 +791,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//BUILDING A
-		else if (objType == 15) {
+		else if (objType == (int)Shapes.BuildingA) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Building A";
 			n.SetActive(true);
@@ -802,7 +802,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//BUILDING B
-		else if (objType == 16) {
+		else if (objType == (int)Shapes.BuildingB) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Building B";
 			n.SetActive(true);
@@ -813,7 +813,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//GLASS
-		else if (objType == 18) {
+		else if (objType == (int)Shapes.Glass) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Glass";
 			n.SetActive(true);
@@ -824,7 +824,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//SOCCER BALL
-		else if (objType == 19) {
+		else if (objType == (int)Shapes.SoccerBall) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Soccer Ball";
 			n.SetActive(true);
@@ -835,7 +835,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//TRASH CAN
-		else if (objType == 21) {
+		else if (objType == (int)Shapes.TrashCan) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Trash Can";
 			n.SetActive(true);
@@ -846,7 +846,7 @@ public class Gameplay : MonoBehaviour {
 			return n.transform.GetChild (1).gameObject;
 		}
 		//FINISHING PAD
-		else if (objType == 22) {
+		else if (objType == (int)Shapes.FinishingPad) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Finishing Pad";
 			n.SetActive(true);
@@ -856,7 +856,7 @@ public class Gameplay : MonoBehaviour {
 			touchObject.objectType = objType;
 			return n.transform.GetChild (1).gameObject;
 		}
-		else if (objType == 23) {
+		else if (objType == (int)Shapes.WaterBottle) {
 			GameObject n = (GameObject)Instantiate(objPrefabs[objType]);
 			n.name = "Bottle";
 			n.SetActive(true);

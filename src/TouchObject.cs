@@ -132,25 +132,25 @@ public class TouchObject : MonoBehaviour {
 		// parent child 0, and other positive types use a box collider there. Type -1 and other
 		// negative types are left unchanged.
 		if (amIInteractive) {
-			if (objectType == 0) {
+			if (objectType == (int)Shapes.Rectangle) {
 				gameObject.GetComponent<BoxCollider2D>().isTrigger = false;
-			} else if (objectType == 1) {
+			} else if (objectType == (int)Shapes.Circle) {
 				gameObject.GetComponent<CircleCollider2D>().isTrigger = false;
-			} else if (objectType == 2) {
+			} else if (objectType == (int)Shapes.Triangle) {
 				gameObject.GetComponent<PolygonCollider2D>().isTrigger = false;
-			} else if (objectType == 19) {
+			} else if (objectType == (int)Shapes.SoccerBall) {
 				gameObject.transform.parent.GetChild(0).GetComponent<CircleCollider2D>().isTrigger = false;
 			} else if (objectType > 0) {
 				gameObject.transform.parent.GetChild(0).GetComponent<BoxCollider2D>().isTrigger = false;
 			}
 		} else {
-			if (objectType == 0) {
+			if (objectType == (int)Shapes.Rectangle) {
 				gameObject.GetComponent<BoxCollider2D>().isTrigger = true;
-			} else if (objectType == 1) {
+			} else if (objectType == (int)Shapes.Circle) {
 				gameObject.GetComponent<CircleCollider2D>().isTrigger = true;
-			} else if (objectType == 2) {
+			} else if (objectType == (int)Shapes.Triangle) {
 				gameObject.GetComponent<PolygonCollider2D>().isTrigger = true;
-			} else if (objectType == 19) {
+			} else if (objectType == (int)Shapes.SoccerBall) {
 				gameObject.transform.parent.GetChild(0).GetComponent<CircleCollider2D>().isTrigger = true;
 			} else if (objectType > 0) {
 				gameObject.transform.parent.GetChild(0).GetComponent<BoxCollider2D>().isTrigger = true;
@@ -227,11 +227,11 @@ public class TouchObject : MonoBehaviour {
 	IEnumerator Sleep() {
 		yield return new WaitForSeconds(0.03f);
 
-		if (objectType == -1) {
+		if (objectType == (int)Shapes.Text) {
 			if (GetComponent<Rigidbody2D>()) {
 				GetComponent<Rigidbody2D>().isKinematic = false;
 			}
-		} else if (objectType == 19) {
+		} else if (objectType == (int)Shapes.SoccerBall) {
 			if (transform.parent.gameObject.GetComponent<Rigidbody2D>()) {
 				transform.parent.gameObject.GetComponent<Rigidbody2D>().isKinematic = false;
 			}
@@ -261,7 +261,7 @@ public class TouchObject : MonoBehaviour {
 				
 				// For these types the hit test uses the collider on parent child 0, matching where
 				// SetInteractive looks.
-				if (objectType == 3 || objectType == 4 || objectType == 5 || objectType == 6 || objectType == 7 || objectType == 8 || objectType == 9 || objectType == 10 || objectType == 11 || objectType == 12 || objectType == 13 || objectType == 15 || objectType == 16 || objectType == 18 || objectType == 19 || objectType == 21 || objectType == 22 || objectType == 23) {
+				if (objectType == (int)Shapes.Beam || objectType == (int)Shapes.Log || objectType == (int)Shapes.Rail || objectType == (int)Shapes.ArrowGun || objectType == (int)Shapes.HarpoonGun || objectType == (int)Shapes.Landmine || objectType == (int)Shapes.Spikes || objectType == (int)Shapes.WreckingBall || objectType == (int)Shapes.Boost || objectType == (int)Shapes.Fan || objectType == (int)Shapes.BoostPlatform || objectType == (int)Shapes.BuildingA || objectType == (int)Shapes.BuildingB || objectType == (int)Shapes.Glass || objectType == (int)Shapes.SoccerBall || objectType == (int)Shapes.TrashCan || objectType == (int)Shapes.FinishingPad || objectType == (int)Shapes.WaterBottle) {
 					// OverlapPoint returns just one collider, so where colliders overlap, a touch
 					// can miss this object.
 					if (gameObject.transform.parent.GetChild(0).GetComponent<Collider2D>() == Physics2D.OverlapPoint(touchPos)) {
@@ -282,7 +282,7 @@ public class TouchObject : MonoBehaviour {
 						return false;
 					}
 					
-					if (objectType == 3 || objectType == 4 || objectType == 5 || objectType == 6 || objectType == 7 || objectType == 8 || objectType == 9 || objectType == 10 || objectType == 11 || objectType == 12 || objectType == 13 || objectType == 15 || objectType == 16 || objectType == 18 || objectType == 19 || objectType == 21 || objectType == 22 || objectType == 23) {
+					if (objectType == (int)Shapes.Beam || objectType == (int)Shapes.Log || objectType == (int)Shapes.Rail || objectType == (int)Shapes.ArrowGun || objectType == (int)Shapes.HarpoonGun || objectType == (int)Shapes.Landmine || objectType == (int)Shapes.Spikes || objectType == (int)Shapes.WreckingBall || objectType == (int)Shapes.Boost || objectType == (int)Shapes.Fan || objectType == (int)Shapes.BoostPlatform || objectType == (int)Shapes.BuildingA || objectType == (int)Shapes.BuildingB || objectType == (int)Shapes.Glass || objectType == (int)Shapes.SoccerBall || objectType == (int)Shapes.TrashCan || objectType == (int)Shapes.FinishingPad || objectType == (int)Shapes.WaterBottle) {
 						if (gameObject.transform.parent.GetChild(0).GetComponent<Collider2D>() == Physics2D.OverlapPoint(touchPos)) {
 							touched = true;
 						}
