@@ -2709,7 +2709,7 @@ public class LevelEditorUI : MonoBehaviour {
         {
             sliderButton.transform.localPosition = new Vector3(opacitySliderMax, sliderButton.transform.localPosition.y, sliderButton.transform.localPosition.z);
         }
-        shapeOpacity = 1 - -((opacitySliderMax - sliderButton.transform.localPosition.x) / -(opacitySliderMax - opacitySliderMin));
+        shapeOpacity = 1 - (opacitySliderMax - sliderButton.transform.localPosition.x) / (opacitySliderMax - opacitySliderMin);
     }
 }
 

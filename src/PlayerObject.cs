@@ -13,7 +13,7 @@ public class PlayerObject : MonoBehaviour {
 
     public bool isTouched()
     {
-        bool same = false;
+        bool touched = false;
 
         if (Input.touchCount == 1 && Input.touches[0].phase == TouchPhase.Began)
         {
@@ -28,7 +28,7 @@ public class PlayerObject : MonoBehaviour {
             // OverlapPoint returns one collider, so an object overlapped by another may not be
             // selected.
             if (GetComponent<BoxCollider2D>() == Physics2D.OverlapPoint(touchPos))
-                same = true;
+                touched = true;
         }
 
         // Mouse is checked too, so one call serves desktop and touch devices.
@@ -40,9 +40,9 @@ public class PlayerObject : MonoBehaviour {
             Vector3 wp = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             Vector2 touchPos = new Vector2(wp.x, wp.y);
             if (GetComponent<BoxCollider2D>() == Physics2D.OverlapPoint(touchPos))
-                same = true;
+                touched = true;
         }
 
-        return same;
+        return touched;
     }
 }
