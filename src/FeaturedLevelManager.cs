@@ -123,11 +123,12 @@ public class FeaturedLevelManager : MonoBehaviour
 
 			yield return download;
 
-			if (Settings.fetchedFeatured) {
-				// Another fetch finished while this one waited. The shared featured list it filled is
-				// kept, not cleared and filled a second time; the levels below are still listed.
-			}
-			else if(!string.IsNullOrEmpty(download.error)) {
+			// Another fetch finished while this one waited. Stop here so the shared featured list
+			// is not cleared and filled a second time.
+			if (Settings.fetchedFeatured)
+				yield break;
+
+			if(!string.IsNullOrEmpty(download.error)) {
 				// The no-internet panel appears only once per session.
 				if (!Settings.displayedInternetWarning)
 				{

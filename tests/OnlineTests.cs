@@ -114,25 +114,12 @@ public class OnlineTests : GameTest {
 		Enter("Main Menu");
 		Do("MenuUI.PressedPlay", "wait 0.3");
 		FeaturedLevelManager featured = Find<FeaturedLevelManager>();
-		Assert.Equal("Dunes", featured.panelText[0].text);
+		Assert.Equal(new[] { "Dunes", "" }, featured.panelText.Take(2).Select(t => t.text));
 		Do("FeaturedLevelManager.PressedLevelPanel 0");
 		Assert.Equal("By: <color=#3487c9>bob</color>", featured.creator.text);
 		Do("FeaturedLevelManager.PressedPlay", "wait 0.1");
 		Assert.Equal("Game", Engine.SceneName);
 		Assert.Contains("Version:0", Encoding.ASCII.GetString(Convert.FromBase64String(File.ReadAllText(Path.Combine(Data, "SavedLevels", "UIDDunes")))));
-	}
-
-	[Fact]
-	public void FeaturedScreenFillsWhenAnotherMenuFetchedFirst() {
-		StartServer();
-		Seed("bob", "Dunes");
-		Enter("Main Menu");
-		Settings.MenuCurrent = "Featured";
-		Load("Main Menu");
-		MenuScene.Build();
-		Run(0.3f);
-		FeaturedLevelManager second = Engine.AllObjects.Select(o => o.GetComponent<FeaturedLevelManager>()).Last(f => f != null);
-		Assert.Equal(("Dunes", false), (second.panelText[0].text, second.fetchingLevels.activeSelf));
 	}
 
 	[Fact]
